@@ -1,0 +1,718 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using dalmedor.Models;
+using dalmedor.Helpers;
+using dalmedor.ViewModels;
+using dalmedor.Converters;
+using System.Threading;
+using System.Runtime.CompilerServices;
+using dalmedor.Services;
+using PanCardView;
+using PanCardView.EventArgs;
+using dalmedor.Cells;
+using System.Collections.ObjectModel;
+
+namespace dalmedor.Views
+{
+    [QueryProperty(nameof(DalmedorUserId), "dalmedorUserId")]
+    public partial class CalendarPage : ContentPage
+    {
+        private UserViewModel userModel;
+
+        private int _selectedWeekIndex = 0;
+
+        private bool init_done = false;
+
+        private bool calendar_becomeactive = false;
+
+        private int displaying_weeks = 0;
+
+        /// <summary>
+        /// Static, so every CalendarPage instance shares one cancellation state. Cancelling on
+        /// disappearing stops the load of whichever page started it.
+        /// </summary>
+        private static LoadDataCancel _loadDataCancel = new LoadDataCancel();
+
+        public int DalmedorUserId { get; set; }
+
+        public int SelectedWeekIndex
+        {
+            get => _selectedWeekIndex;
+            set
+            {
+                // Assigning the same index does nothing.
+                if (_selectedWeekIndex == value)
+                    return;
+
+                _selectedWeekIndex = value;
+            }
+        }
+
+        public CalendarPage() 
+        {
+            InitializeComponent();
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // A fresh token source is needed here because the previous one was cancelled in
+            // OnDisappearing. Without it, every check in LoadData would stop the new load right
+            // away.
+            _loadDataCancel.Reset();
+
+            List<Models.User> users = await StorageService.Instance.FetchUsers();
+
+            foreach (Models.User user in users)
+            {
+                if (user.ID == DalmedorUserId)
+                {
+                    BindingContext = userModel = new UserViewModel(user, null, true);
+                    break;
+                }
+            }
+
+            if (StorageService.Instance.Calendar_Scroll_Reset)
+            {
+                // Values below 1 are replaced with 5, so the week range is at least 16 weeks back
+                // when the scroll is reset.
+                if (StorageService.Instance.Display_Calendar_Months < 1)
+                {
+                    StorageService.Instance.Display_Calendar_Months = 5;
+                }
+                // Start from the Monday of the current week, or from seven days back when today is
+                // Monday, so the newest shown week is never a week that has only just begun.
+                _displayed_start_week_date = DateTime.Now.DayOfWeek != DayOfWeek.Monday ? DateTime.Now.ToMondayOf() : DateTime.Now.AddDays(-7).ToMondayOf();
+                // Goes back four weeks per month, minus the starting week. With the default of 5
+                // months that is 5 * 4 - 4 = 16 weeks, or 112 days, before the start Monday.
+                _displayed_from_week_date = _displayed_start_week_date.Value.AddDays(-7 * (StorageService.Instance.Display_Calendar_Months * 4 - 4));
+
+
+                // Scroll position counted in whole weeks from the first shown week. With 5 months
+                // this is 112 / 7 = 16, the index of the start week.
+                StorageService.Instance.Calendar_Scroll = (_displayed_start_week_date.Value - _displayed_from_week_date.Value).Days / 7;
+            }
+
+            LoadData();
+        }
+
+        protected override void OnDisappearing()
+        {
+            calendar_becomeactive = false;
+
+            base.OnDisappearing();
+
+            // Cancels the running LoadData and its background loops, which check this token after
+            // each await and inside every wait loop.
+            _loadDataCancel.Cancel();
+
+            // Flags are cleared so the next OnAppearing starts from an uninitialised state.
+            next_load_data = false;
+            init_done = false;
+        }
+
+        /// <summary>
+        /// Runs in steps: server data, pending calendar changes, cached workouts, comment details,
+        /// merge, save, then display. Cancellation is checked between steps and ends the method by
+        /// throwing OperationCanceledException.
+        /// </summary>
+        private async void LoadData()
+        {
+            StorageService ss = StorageService.Instance;
+
+            List<Workout> new_workouts = await ApiService.Instance.LoadWorkoutFromAPI(userModel.User.ID, _loadDataCancel.Token);
+            if (_loadDataCancel.Token.IsCancellationRequested)
+            {
+                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+            }
+
+            // A null result from the API ends the load before anything is saved or shown, and the
+            // cached workouts stay as they were.
+            if (new_workouts == null)
+                return;
+
+            List<Workout> workout_changes = await ss.FetchCalendarChangeWorkouts();
+            if (_loadDataCancel.Token.IsCancellationRequested)
+            {
+                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+            }
+
+            List<Workout> previous_workouts = await ss.FetchCalendarWorkouts(userModel.UserId);
+            if (_loadDataCancel.Token.IsCancellationRequested)
+            {
+                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+            }
+
+            if (userModel == null || userModel.User == null || _loadDataCancel.Token.IsCancellationRequested)
+            {
+                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+            }
+            // Pending change workouts are cleared only after the server, change and cache lists
+            // have all been fetched and no cancellation has been seen.
+            ss.SaveCalendarChangeWorkouts(new List<Workout>());
+
+            Dictionary<int, string> d = await ss.FetchCommentContexts(Feed.AS_USER, userModel.UserId);
+
+            Feed f = await ss.FetchFeed(Feed.AS_USER, userModel.UserId, userModel.UserId, 0, ASC: false);
+            // Only MyWorkoutsCommented is checked for null, but all three feed lists are read
+            // inside this block.
+            if (f.MyWorkoutsCommented != null)
+            {
+                foreach (Workout w in f.MyWorkoutsWithMe)
+                {
+                    w.IsCommented = true;
+                    w.IsCommentedWithMe = true;
+                    // A workout with no stored comment context gets "W".
+                    d.TryGetValue(w.WorkoutId, out string tc);
+                    if (tc == null)
+                    {
+                        w.CommentContext = "W";
+                    }
+                    else
+                    {
+                        w.CommentContext = tc;
+                    }
+                }
+
+                foreach (Workout w in f.MyWorkoutsCommented)
+                {
+                    w.IsCommented = true;
+                    d.TryGetValue(w.WorkoutId, out string tc);
+                    if (tc == null)
+                    {
+                        w.CommentContext = "W";
+                    }
+                    else
+                    {
+                        w.CommentContext = tc;
+                    }
+                }
+
+                foreach (Workout w in f.OtherWorkoutsWithMe)
+                {
+                    w.IsCommentedWithMe = true;
+                    d.TryGetValue(w.WorkoutId, out string tc);
+                    if (tc == null)
+                    {
+                        w.CommentContext = "W";
+                    }
+                    else
+                    {
+                        w.CommentContext = tc;
+                    }
+                }
+
+                // The three comment lists are joined, and each workout is matched to the user's
+                // workouts by WorkoutId through the comparer below. If the same id appears in more
+                // than one list, MergeLists decides which entry wins.
+                List<Workout> comment_workouts = f.MyWorkoutsWithMe.Concat(f.MyWorkoutsCommented.Concat(f.OtherWorkoutsWithMe)).ToList();
+                // Copies only the comment fields (IsCommented, CommentCount, IsCommentedWithMe,
+                // CommentContext) onto the user's workouts.
+                userModel.User.Workouts = StorageService.Instance.MergeLists(userModel.User.Workouts.ToList(), comment_workouts, Comparer<Models.Workout>.Create((lw, rw) => lw.WorkoutId.CompareTo(rw.WorkoutId)),
+                    (Workout w) => w.IsCommented,
+                    (Workout w) => w.CommentCount,
+                    (Workout w) => w.IsCommentedWithMe,
+                    (Workout w) => w.CommentContext );
+                if (_loadDataCancel.Token.IsCancellationRequested)
+                {
+                    throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+                }
+            }
+
+            // Merges the cached calendar workouts with the server list, matched by WorkoutId. The
+            // selectors passed here decide what is taken from each side, including the four
+            // comment fields.
+            List<Workout> workouts_res =
+                    StorageService.Instance.MergeLists(previous_workouts.ToList(), new_workouts,
+                    Comparer<Models.Workout>.Create((Workout lw, Workout rw) => lw.WorkoutId.CompareTo(rw.WorkoutId)),
+                    (Workout w) => true,
+                    (Workout w) => w,
+                    (Workout w) => false,
+                    (Workout w) => 0,
+                    (Workout w) => false,
+                    (Workout w) => w.IsCommented,
+                    (Workout w) => w.CommentCount,
+                    (Workout w) => w.IsCommentedWithMe,
+                    (Workout w) => w.CommentContext
+                    ).ToList();
+
+            // The merged list is saved before the cancellation check, so a load cancelled at this
+            // point still updates the cache.
+            ss.SaveCalendarWorkouts(userModel.UserId, workouts_res);
+            if (_loadDataCancel.Token.IsCancellationRequested)
+            {
+                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+            }
+
+            // Runs on a worker thread so the waits and Thread.Sleep polling below do not block the
+            // UI. RefreshCalendar is sent back to the main thread.
+            await Task.Run(async () =>
+            {
+                if (Device.RuntimePlatform == Device.iOS)
+                {
+                    // On iOS the workouts are read back from the cache, limited to
+                    // CalendarCacheCount, and shown newest first. Other platforms only refresh the
+                    // view.
+                    List<Workout> ws = await StorageService.Instance.FetchCalendarWorkouts(userModel.UserId, num: userModel.CalendarCacheCount);
+                    // Polls every 50 ms until the calendar reports it is active or the load is
+                    // cancelled.
+                    while (_loadDataCancel.Token.IsCancellationRequested == false)
+                    {
+                        if (calendar_becomeactive == false)
+                        {
+                            Thread.Sleep(50);
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+
+                    if (_loadDataCancel.Token.IsCancellationRequested)
+                    {
+                        throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+                    }
+
+                    calendar.Workouts = new ObservableCollection<Workout>(ws.OrderByDescending(w => w.DateTime));
+
+                    MyCalendarView.RefreshWorkouts();
+                    // ItemsSource must be changed on the main thread.
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        RefreshCalendar();
+                    });
+                }
+                else
+                {
+                    MyCalendarView.RefreshWorkouts();
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        RefreshCalendar();
+                    });
+                }
+
+                // Hanging-workout detection looks only at the first workout in calendar.Workouts.
+                // On iOS that is the newest, because the list was just ordered by DateTime
+                // descending.
+                if (calendar.Workouts.Count > 0 && StorageService.Instance.DetectResumeFromHangingWorkout)
+                {
+                    Workout w = calendar.Workouts.First();
+                    // Waits, polling every 200 ms, until StartDateLocal of that workout has a
+                    // value.
+                    while (_loadDataCancel.Token.IsCancellationRequested == false)
+                    {
+                        if (w.StartDateLocal == null)
+                        {
+                            Thread.Sleep(200);
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+
+                    if (_loadDataCancel.Token.IsCancellationRequested)
+                    {
+                        throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+                    }
+
+                    if (w.StartDateLocal != null)
+                    {
+                        DateTimeOffset start_date = w.StartDateLocal.Value.DateTime;
+                        // Only a workout that started more than four hours ago counts as left
+                        // unfinished. A start at 08:00 UTC qualifies from 12:00 UTC onward.
+                        if (start_date.AddHours(4) < DateTimeOffset.UtcNow)
+                        {
+                            while (_loadDataCancel.Token.IsCancellationRequested == false)
+                            {
+                                if (calendar_becomeactive == false)
+                                {
+                                    Thread.Sleep(50);
+                                }
+                                else
+                                {
+                                    break;
+                                }
+                            }
+
+                            if (_loadDataCancel.Token.IsCancellationRequested)
+                            {
+                                throw new OperationCanceledException("Operation has been canceled.", null, _loadDataCancel.Token);
+                            }
+
+                            for (int j = 0; j < calendar.Workouts.Count(); j++)
+                            {
+                                // Open window of two days either side of the start time. For a
+                                // start on the 10th at 08:00, a workout strictly between the 8th
+                                // 08:00 and the 12th 08:00 matches.
+                                if (calendar.Workouts[j].DateTime < start_date.UtcDateTime.AddDays(2) && calendar.Workouts[j].DateTime > start_date.UtcDateTime.AddDays(-2))
+                                {
+                                    if (ss.DetectResumeFromHangingWorkout)
+                                    {
+                                        // The flag is cleared before recovery starts, so the
+                                        // prompt opens at most once even if several workouts fall
+                                        // in the window.
+                                        ss.DetectResumeFromHangingWorkout = false;
+                                        StorageService.Instance.RetrieveOfflineWorkouts(userModel.User.ID, replaceResumed: true);
+                                        // Opens a modal page whose action retrieves offline
+                                        // workouts again, this time without replaceResumed.
+                                        Navigation.PushModalAsync(new StaticContentPage(async () => await StorageService.Instance.RetrieveOfflineWorkouts(userModel.User.ID)));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Each first-day entry is the start of one displayed week. Calendar_Scroll must be a valid
+        /// index into that list, or the indexer throws ArgumentOutOfRangeException.
+        /// </summary>
+        private void RefreshCalendar()
+        {
+            List<DateTime> firstdays = MyCalendarView.GetFirstWeekDays();
+            
+            _displayed_start_week_date = firstdays[StorageService.Instance.Calendar_Scroll];
+            _displayed_from_week_date = firstdays[0];
+
+            // Setting the source to null first forces the view to rebuild even when the new list
+            // contains equal dates.
+            MyCalendarView.ItemsSource = null;
+            MyCalendarView.ItemsSource = firstdays;
+        }
+
+        /// <summary>
+        /// Wraps a CancellationTokenSource that can be replaced. Token always reads the current
+        /// source, so callers must fetch it again after Reset.
+        /// </summary>
+        public class LoadDataCancel
+        {
+            private CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+
+            public CancellationToken Token
+            {
+                get { return cancellationTokenSource.Token; }
+            }
+
+            public void Reset()
+            {
+                // Replaces the source instead of resetting it, because a cancelled
+                // CancellationTokenSource cannot be uncancelled.
+                cancellationTokenSource = new CancellationTokenSource();
+            }
+
+            public void Cancel()
+            {
+                cancellationTokenSource.Cancel();
+            }
+        }
+
+        private sealed partial class WorkoutTemplate
+        {
+            private static readonly Color SwipeBackground = Color.FromRgb(243, 243, 243);
+
+            /// <summary>
+            /// Builds one calendar row. The swipe view and the 45-unit spacer are bound to
+            /// WorkoutId through opposite converters, so an entry with WorkoutId 0 shows as empty
+            /// space rather than a workout.
+            /// </summary>
+            internal object LoadDataTemplate()
+            {
+                SwipeView swipeView = new SwipeView();
+                swipeView.SetBinding(VisualElement.IsVisibleProperty, new Binding("WorkoutId", converter: new IntToBoolConverter()));
+
+                SwipeItems leftItems = new SwipeItems();
+                // Left swipe shows like and comment. Right swipe shows delete and edit. Each
+                // handler receives the row's WorkoutId as CommandParameter.
+                leftItems.Add(CreateSwipeItem("SwipeLike", root.LikeWorkout, new Thickness(0), Color.Green, new Thickness(9, 7, 9, 0), "\uF164", 26, -2));
+                leftItems.Add(CreateSwipeItem("SwipeComment", root.CommentWorkout, new Thickness(0, 0, 10, 0), Color.YellowGreen, new Thickness(0, 7, 0, 0), "\uF4AD", 28, 0));
+                swipeView.LeftItems = leftItems;
+
+                SwipeItems rightItems = new SwipeItems();
+                rightItems.Add(CreateSwipeItem("SwipeDelete", root.DeleteWorkout, new Thickness(0), Color.Red, new Thickness(9, 7, 9, 0), "\uF2ED", 26, 0));
+                rightItems.Add(CreateSwipeItem("SwipeEdit", root.EditWorkout, new Thickness(10, 0, 0, 0), Color.Orange, new Thickness(0, 7, 0, 0), "\uF304", 24, 0));
+                swipeView.RightItems = rightItems;
+
+                // Three columns: a 4-wide marker strip, a 40-wide date column and the remaining
+                // width for content. The fourth row, 5 high, holds the bottom border.
+                Grid grid = new Grid
+                {
+                    Padding = new Thickness(2, 5, 2, 0),
+                    RowSpacing = 0,
+                    ColumnSpacing = 0,
+                    RowDefinitions =
+                    {
+                        new RowDefinition { Height = 22 },
+                        new RowDefinition { Height = 22 },
+                        new RowDefinition { Height = GridLength.Auto },
+                        new RowDefinition { Height = 5 }
+                    },
+                    ColumnDefinitions =
+                    {
+                        new ColumnDefinition { Width = 4 },
+                        new ColumnDefinition { Width = 40 },
+                        new ColumnDefinition { Width = GridLength.Star }
+                    }
+                };
+                grid.SetBinding(VisualElement.OpacityProperty, "Opacity");
+
+                TapGestureRecognizer tap = new TapGestureRecognizer();
+                tap.Tapped += root.DisplayWorkout;
+                // The tap handler reads the WorkoutId from CommandParameter to know which workout
+                // to open.
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "WorkoutId");
+                grid.GestureRecognizers.Add(tap);
+
+                // The negative margin extends the marker into the grid padding, so it reaches the
+                // top edge of the row.
+                BoxView multiMarker = new BoxView
+                {
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    BackgroundColor = Color.FromHex("#FFF501"),
+                    Margin = new Thickness(-2, -8, 0, 0)
+                };
+                Grid.SetRowSpan(multiMarker, 4);
+                multiMarker.SetBinding(VisualElement.IsVisibleProperty, "IsMulti");
+                grid.Children.Add(multiMarker);
+
+                StackLayout dateStack = new StackLayout
+                {
+                    Spacing = 2,
+                    Margin = new Thickness(-4, -1, 2, 2)
+                };
+                Grid.SetColumn(dateStack, 1);
+                Grid.SetRowSpan(dateStack, 3);
+                dateStack.Children.Add(CreateDateLabel("{0:ddd}", 14));
+                dateStack.Children.Add(CreateDateLabel("{0:%d}", 22));
+                Label timeLabel = CreateDateLabel("{0:HH:mm}", 11);
+                timeLabel.SetBinding(VisualElement.IsVisibleProperty, "IsTimeOfDayVisible");
+                dateStack.Children.Add(timeLabel);
+                grid.Children.Add(dateStack);
+
+                StackLayout titleStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 5,
+                    Margin = new Thickness(0, 0, 0, 3)
+                };
+                Grid.SetColumn(titleStack, 2);
+                titleStack.Children.Add(CreateIconLabel("\uF783", "IsPlanned"));
+                titleStack.Children.Add(CreateIconLabel("\uF5A2", "IsRaceVisible"));
+                titleStack.Children.Add(CreateIconLabel("\uF736", "IsPlannedRace"));
+                titleStack.Children.Add(CreateIconLabel("\uF274", "WasPlannedOk"));
+                titleStack.Children.Add(CreateIconLabel("\uF273", "WasPlannedMiss"));
+                Label nameLabel = new Label
+                {
+                    FontFamily = "Bold",
+                    FontSize = 14,
+                    LineHeight = 0.85,
+                    MaxLines = 1,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    VerticalTextAlignment = TextAlignment.Start,
+                    HorizontalOptions = LayoutOptions.FillAndExpand
+                };
+                nameLabel.SetBinding(Label.TextProperty, new Binding("DisplayName", converter: FindConverter("htmlToUnicode")));
+                titleStack.Children.Add(nameLabel);
+                grid.Children.Add(titleStack);
+
+                StackLayout statsStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 10
+                };
+                Grid.SetRow(statsStack, 1);
+                Grid.SetColumn(statsStack, 2);
+
+                Label sportLabel = new Label
+                {
+                    FontFamily = "Icons",
+                    FontSize = 16,
+                    TextColor = Color.White,
+                    WidthRequest = 24,
+                    HeightRequest = 22,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    TranslationY = -3
+                };
+                sportLabel.SetBinding(Label.TextProperty, new Binding("SportId", converter: FindConverter("sportIconFromId")));
+                sportLabel.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SportId", converter: FindConverter("colorFromDalmedorId")));
+                statsStack.Children.Add(sportLabel);
+
+                statsStack.Children.Add(CreateValueLabel(new Binding("DisplayDistance"), "Distance"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("Duration", converter: FindConverter("secondsToTimeString")), "Duration"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("DisplaySpeed"), "Distance"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("HeartrateMean", stringFormat: "{0:N0} bpm"), "HeartrateMean"));
+
+                Label borgLabel = new Label
+                {
+                    FontFamily = "Black",
+                    FontSize = 11,
+                    TextColor = Color.Black,
+                    LineHeight = 0.9,
+                    Margin = new Thickness(2, -2, 6, 6),
+                    HorizontalOptions = LayoutOptions.EndAndExpand,
+                    WidthRequest = 16,
+                    HeightRequest = 16,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    Clip = new Xamarin.Forms.Shapes.EllipseGeometry
+                    {
+                        Center = new Point(8, 8),
+                        RadiusX = 8,
+                        RadiusY = 8
+                    }
+                };
+                borgLabel.SetBinding(Label.TextProperty, "Borg");
+                borgLabel.SetBinding(VisualElement.BackgroundColorProperty, new Binding("Borg", converter: FindConverter("colorFromBorgValue")));
+                borgLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("Borg", converter: FindConverter("intToBool")));
+                statsStack.Children.Add(borgLabel);
+                grid.Children.Add(statsStack);
+
+                Label noteLabel = new Label
+                {
+                    FontFamily = "Light",
+                    FontSize = 12,
+                    MaxLines = 2,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    Margin = new Thickness(0, 0, 10, 3)
+                };
+                Grid.SetRow(noteLabel, 2);
+                Grid.SetColumn(noteLabel, 2);
+                noteLabel.SetBinding(Label.TextProperty, new Binding("NotePublic", converter: FindConverter("htmlToUnicode")));
+                grid.Children.Add(noteLabel);
+
+                // The -120 horizontal margin stretches the line past the grid padding and columns,
+                // so it spans the whole row.
+                BoxView border = new BoxView
+                {
+                    HeightRequest = 1,
+                    Margin = new Thickness(-120, 0),
+                    VerticalOptions = LayoutOptions.End,
+                    HorizontalOptions = LayoutOptions.FillAndExpand
+                };
+                Grid.SetRow(border, 3);
+                Grid.SetColumnSpan(border, 3);
+                border.SetDynamicResource(VisualElement.BackgroundColorProperty, "Border");
+                grid.Children.Add(border);
+
+                swipeView.Content = new ContentView
+                {
+                    BackgroundColor = Color.White,
+                    Content = grid
+                };
+
+                BoxView spacer = new BoxView
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 45
+                };
+                spacer.SetBinding(VisualElement.IsVisibleProperty, new Binding("WorkoutId", converter: new ZeroToBoolConverter()));
+
+                Grid cell = new Grid();
+                cell.Children.Add(swipeView);
+                cell.Children.Add(spacer);
+                return cell;
+            }
+
+            /// <summary>
+            /// Looks in page resources first, then in application resources. The application
+            /// indexer throws KeyNotFoundException when the key is absent from both.
+            /// </summary>
+            private IValueConverter FindConverter(string key)
+            {
+                if (root.Resources.TryGetValue(key, out object value))
+                {
+                    return value as IValueConverter;
+                }
+                return Application.Current.Resources[key] as IValueConverter;
+            }
+
+            /// <summary>
+            /// A 50 by 50 frame with CornerRadius 25 draws a circular button. StyleId carries the
+            /// item name given by the caller.
+            /// </summary>
+            private static SwipeItemView CreateSwipeItem(string name, EventHandler<EventArgs> invoked, Thickness padding, Color frameColor, Thickness frameMargin, string icon, double iconSize, double iconTranslationY)
+            {
+                Label iconLabel = new Label
+                {
+                    Text = icon,
+                    TextColor = Color.White,
+                    FontFamily = "Icons",
+                    FontSize = iconSize,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    TranslationY = iconTranslationY
+                };
+
+                SwipeItemView item = new SwipeItemView
+                {
+                    StyleId = name,
+                    BackgroundColor = SwipeBackground,
+                    Padding = padding,
+                    Content = new Frame
+                    {
+                        WidthRequest = 50,
+                        HeightRequest = 50,
+                        MinimumHeightRequest = 50,
+                        BackgroundColor = frameColor,
+                        Padding = new Thickness(0),
+                        Margin = frameMargin,
+                        VerticalOptions = LayoutOptions.Start,
+                        CornerRadius = 25,
+                        IsClippedToBounds = true,
+                        HasShadow = false,
+                        Content = iconLabel
+                    }
+                };
+                item.Invoked += invoked;
+                item.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId");
+                return item;
+            }
+
+            private static Label CreateDateLabel(string format, double fontSize)
+            {
+                Label label = new Label
+                {
+                    FontFamily = "AleoLight",
+                    FontSize = fontSize,
+                    HorizontalTextAlignment = TextAlignment.Center
+                };
+                label.SetBinding(Label.TextProperty, new Binding("DateTime", stringFormat: format));
+                return label;
+            }
+
+            private static Label CreateIconLabel(string icon, string visiblePath)
+            {
+                Label label = new Label
+                {
+                    Text = icon,
+                    FontFamily = "Icons"
+                };
+                label.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
+                return label;
+            }
+
+            private static Label CreateValueLabel(Binding textBinding, string visiblePath)
+            {
+                Label label = new Label
+                {
+                    FontFamily = "Regular",
+                    FontSize = 12
+                };
+                label.SetBinding(Label.TextProperty, textBinding);
+                label.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
+                return label;
+            }
+        }
+    }
+}

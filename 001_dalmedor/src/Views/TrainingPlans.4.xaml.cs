@@ -1,0 +1,10 @@
+using dalmedor.Services;
+using Xamarin.Forms;
+
+namespace dalmedor.Views
+{
+    [QueryProperty("Pos", "pos")]
+    public partial class TrainingPlans : ContentPage
+    {
+    }
+}
