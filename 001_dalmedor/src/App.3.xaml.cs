@@ -2,9 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 
 using Syncfusion.Licensing;
-using dalmedor.Backend;
-using dalmedor.core.DTO;
-using dalmedor.views;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms.Xaml;
 

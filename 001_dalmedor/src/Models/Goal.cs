@@ -32,12 +32,26 @@ namespace dalmedor.Models
         private int _selectedSport = -1;
         private List<int> _dalmedorIds;
 
+        /// <summary>
+        /// Names of the organisation's own goals; a member's goal may not take them (GoalsTemplate).
+        /// </summary>
+        private static readonly string[] officialGoalNames = new string[]
+        {
+            "är du den snabbaste personen i världen på ca 20km?",
+            "är du den ultimata flockledaren, bestigit alla fjällen i sverige på en säsong?",
+            "är du den som har spurtat hela vägen från lappland till sicilien under en säsong?"
+        };
+
+        public enum TargetValueTypes { km = 1, hours, workouts, days }
+
         public int Id { get; set; }
+        public int GoalId => Id;
         public int UserId { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
         public double TargetValue { get; set; }
         public string TargetUnit { get; set; }
+        public int TargetValueType { get; set; }
         public double CurrentValue { get; set; }
         public double CurrentPercent { get; set; }
         public double PacerValue { get; set; }
@@ -66,6 +80,21 @@ namespace dalmedor.Models
                     _selectedSport = Array.IndexOf(dalmedorSportIds, _dalmedorIds[0]);
                 }
             }
+        }
+
+        /// <summary>
+        /// DalmedorIds as comma-separated text, the form the goal editor checks and trims.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string Sports
+        {
+            get => DalmedorIds == null || DalmedorIds.Count == 0 ? null : string.Join(",", DalmedorIds);
+            set => DalmedorIds = value?.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+        }
+
+        public bool IsOfficialGoal()
+        {
+            return officialGoalNames.Contains(Name);
         }
 
         public DateTime DateFrom { get; set; }
@@ -623,6 +652,7 @@ namespace dalmedor.Models
         {
             public double Percent { get; set; }
             public double Value { get; set; }
+            public Color Color { get; set; }
         }
     }
 }

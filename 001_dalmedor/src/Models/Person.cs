@@ -62,5 +62,13 @@ namespace dalmedor.Models
             var user = GetUser();
             return user.DalmedorId;
         }
+
+        /// <summary>
+        /// Tells whoever listens ("GoalsUpdated") that the user's goals have changed.
+        /// </summary>
+        public static void TriggerGoalsUpade()
+        {
+            MessagingCenter.Send<object>(typeof(Person), "GoalsUpdated");
+        }
     }
 }

@@ -135,7 +135,7 @@ namespace dalmedor.ViewModels
                         item.EditedAt = item.CreatedAt;
                     item.IsUnread = item.EditedAt > Thread.UserReadDate;
                     if (item.PostImage == null)
-                        item.PostImage = new Image();
+                        item.PostImage = new Models.Image();
                     Posts.Add(item);
                     PostIds.Add(item.Id);
                 }

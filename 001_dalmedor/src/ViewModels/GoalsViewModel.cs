@@ -57,6 +57,42 @@ namespace dalmedor.ViewModels
         private int yearsCount = 0;
         private bool isStarMember;
 
+        /// <summary>
+        /// Starts on the current goals (position 1), where the goals page's slider starts.
+        /// </summary>
+        public GoalsViewModel()
+        {
+            Pos = 1;
+            MyGoals = new ObservableCollection<Goal>();
+            cts = new CancellationTokenSource();
+            var dalmedorId = Person.GetUserDalmedorId();
+            isStarMember = dalmedorId > 0 && Connectivity.NetworkAccess == NetworkAccess.Internet && ApiService.GetDalmedorUser(dalmedorId)?.IsStarMember == true;
+            GetGoals();
+        }
+
+        /// <summary>
+        /// Reloads even while a load for the same position runs; that load is cancelled.
+        /// </summary>
+        public void ForceGetGoals()
+        {
+            if (IsLoadingGoals)
+            {
+                cts.Cancel();
+                cts = new CancellationTokenSource();
+                IsLoadingGoals = false;
+            }
+            GetGoals();
+        }
+
+        /// <summary>
+        /// An official goal is shown among the current goals, so the list moves to position 1.
+        /// </summary>
+        public void ForceOfficialGoalsUpdate()
+        {
+            Pos = 1;
+            OnPropertyChanged(nameof(Pos));
+        }
+
         // Get Goals from cache or api
         public async void GetGoals()
         {
@@ -76,6 +112,7 @@ namespace dalmedor.ViewModels
                 // Assumes cts was set up before any load started; this class never creates it
                 // itself.
                 cts.Cancel();
+                cts = new CancellationTokenSource();
             }
 
             loadingPos = Pos;

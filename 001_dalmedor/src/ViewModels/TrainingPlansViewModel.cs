@@ -179,6 +179,8 @@ namespace dalmedor.ViewModels
             IsLoading = false;
             IsMyPlansVisible = true;
             IsProgramsRefreshEnabled = true;
+            IsProgramsRefreshing = false;
+            OnPropertyChanged(nameof(IsProgramsRefreshing));
             OnPropertyChanged(nameof(MyTrainingPlans));
             OnPropertyChanged(nameof(IsProgramsRefreshEnabled));
             // This is raised by name because the heading lives on each plan, not on this view

@@ -47,6 +47,7 @@ namespace dalmedor.ViewModels
         {
             // The signed-in user's id, or 0 when no cached person exists.
             DalmedorUserId = CacheService.GetPerson()?.DalmedorId ?? 0;
+            IsOwner = DalmedorUserId == userId;
             User = ApiService.GetDalmedorUser(userId);
             // Fetches the first 10 workouts. NewYear and NewMonth flag where the year or month
             // changes compared with the workout before it. The first workout is compared with the

@@ -9,8 +9,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using dalmedor.Models.TrainingPlans;
-using dalmedor.ViewModel;
-using dalmedor.Repository;
 
 namespace dalmedor.Views
 {

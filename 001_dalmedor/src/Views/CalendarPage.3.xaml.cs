@@ -9,7 +9,6 @@ using Xamarin.Essentials;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(DalmedorUserId), "dalmedorUserId")]
     public partial class CalendarPage : ContentPage
     {
         /// <summary>

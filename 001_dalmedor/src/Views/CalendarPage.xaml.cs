@@ -37,7 +37,7 @@ namespace dalmedor.Views
 
           Person user = JsonConvert.DeserializeObject<Person>(j);
           DalmedorUserId = user.DalmedorId;
-          CurrentDate = System.DateTime.Now;
+          CurrentDate = System.DateTime.Today;
           CalendarType = 0;
           SetNewMonth();
 
@@ -360,7 +360,7 @@ namespace dalmedor.Views
       MonthCalendar.TranslationX = 0;
     }
 
-    private async void OnDaySwipeLeft(object sender, DateChangedEventArgs e)
+    private async void OnDaySwipeLeft(object sender, SwipedEventArgs e)
     {
 
       // Day swiping stays within the current month; at the last day the header bounces instead of
@@ -385,7 +385,7 @@ namespace dalmedor.Views
       DayCalendar.TranslationX = 0;
     }
 
-    private async void OnDaySwipeRight(object sender, DateChangedEventArgs e)
+    private async void OnDaySwipeRight(object sender, SwipedEventArgs e)
     {
 
       // At the first day of the month the header bounces back instead of going to the previous

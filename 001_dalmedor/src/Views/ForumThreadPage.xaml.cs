@@ -207,6 +207,11 @@ namespace dalmedor.Views
                 SpinnerOverlay.IsVisible = false;
                 if (response.Success)
                 {
+                    // Reset form
+                    CommentInput.Text = string.Empty;
+                    CommentImageContainer.IsVisible = false;
+                    CommentImageDelete.IsVisible = false;
+                    Photo = null;
                     // Marks the thread read before the rebuild so the reloaded view model reflects
                     // the new post as read.
                     await WebApi.SetLatestPostRead(ThreadId);

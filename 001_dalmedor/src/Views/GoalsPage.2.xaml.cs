@@ -1,6 +1,4 @@
-using dalmedor.Managers;
 using dalmedor.Models;
-using dalmedor.Resx;
 using dalmedor.Services;
 using dalmedor.ViewModels;
 using PanCardView.Extensions;
@@ -10,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(Pos), "pos")]
 	public partial class GoalsPage : ContentPage
 	{
 		public async void GoalSaveClicked(object sender, EventArgs e)
@@ -22,7 +19,7 @@ namespace dalmedor.Views
 
 			var goal = button.CommandParameter as Goal;
 
-			if (goal.DalmedorIds == null || goal.DalmedorIds.Count == 0 || goal.GoalType == GoalType.None || goal.TargetValue == 0 || string.IsNullOrWhiteSpace(goal.Name))
+			if (goal.DalmedorIds == null || goal.DalmedorIds.Count == 0 || goal.GoalType == Enumerations.GoalType.Unknown || goal.TargetValue == 0 || string.IsNullOrWhiteSpace(goal.Name))
 			{
 				// Each field is reset as well as flagged, so a highlight from an earlier attempt
 				// clears once it is filled.
@@ -30,7 +27,7 @@ namespace dalmedor.Views
 				editSelectedSport.BackgroundColor = goal.DalmedorIds == null || goal.DalmedorIds.Count == 0 ? Color.LightPink : Color.Transparent;
 				editSelectedSports.BackgroundColor = goal.DalmedorIds == null || goal.DalmedorIds.Count == 0 ? Color.LightPink : Color.Transparent;
 				editTargetValue.BackgroundColor = goal.TargetValue == 0 ? Color.LightPink : Color.Transparent;
-				editGoalType.BackgroundColor = goal.GoalType == GoalType.None ? Color.LightPink : Color.Transparent;
+				editGoalType.BackgroundColor = goal.GoalType == Enumerations.GoalType.Unknown ? Color.LightPink : Color.Transparent;
 
 				// Shake: 40 ms to +5°, six 80 ms swings alternating -5°/+5°, then 40 ms back to 0,
 				// about 560 ms in total. Each step is awaited so the rotations run in sequence.

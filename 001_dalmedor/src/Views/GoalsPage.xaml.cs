@@ -143,7 +143,8 @@ namespace dalmedor.Views
             }
             GoalEdit.BindingContext = new Models.Goal()
             {
-                IsStarMember = isStarMember
+                IsStarMember = isStarMember,
+                DalmedorIds = new System.Collections.Generic.List<int>()
             };
             GoalEdit.IsVisible = true;
             CreateButton.IsVisible = false;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using dalmedor.Tags;
-using static dalmedor.Helpers.Constants;
 using PanCardView.Extensions;
 
 namespace dalmedor.Views

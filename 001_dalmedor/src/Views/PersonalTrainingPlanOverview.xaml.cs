@@ -1,7 +1,4 @@
 using dalmedor.Converters;
-using dalmedor.Models.Enums;
-using dalmedor.Models.Events;
-using dalmedor.Resources.Localizations;
 using dalmedor.Services;
 using dalmedor.ViewModels;
 using System.Collections.Generic;
@@ -18,9 +15,36 @@ namespace dalmedor.Views
     [QueryProperty(nameof(PlanId), "planId")]
     public partial class PersonalTrainingPlanOverview : ContentPage
     {
+        Label TitleBar;
+        IndicatorView indicatorView;
+        DatePicker dateSelector;
+
+        public int PlanId
+        {
+            set { BindingContext = new PersonalTrainingPlanOverviewViewModel(value); }
+        }
+
         public PersonalTrainingPlanOverview()
         {
             InitializeComponent();
+        }
+
+        void OpenDateSelector(object sender, System.EventArgs e)
+        {
+            dateSelector.Focus();
+        }
+
+        private object LoadImageTemplate()
+        {
+            var image = new Image
+            {
+                HeightRequest = 140,
+                Aspect = Aspect.AspectFit,
+                Margin = new Thickness(20, 0)
+            };
+            image.SetBinding(Image.SourceProperty, "ImageUrl");
+
+            return new ContentView { Content = image };
         }
 
         private void InitializeComponent()

@@ -1,8 +1,6 @@
 using System;
-using dalmedor.Enums;
 using dalmedor.Models;
 using dalmedor.Services;
-using dalmedor.Services.Sensors;
 using dalmedor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 
 using dalmedor.ViewModels;
@@ -228,7 +229,7 @@ namespace dalmedor.Views
 
       private async void GotoTrackingPage(int regId, int testDistance)
       {
-         await Shell.Current.GoToAsync($"{nameof(RacePage)}?regId={regId}&testDistance={testDistance}");
+         await Shell.Current.GoToAsync($"RacePage?regId={regId}&testDistance={testDistance}");
       }
 
       private async void FeedbackClicked(object sender, EventArgs e)
@@ -254,19 +255,19 @@ namespace dalmedor.Views
             {
                switch (type)
                {
-                  case (int)FeedItemType.News:
+                  case (int)Enumerations.ItemType.Article:
                      // For news items, ids below 10000 open the article page and higher ids open
                      // the blog post page.
                      await Browser.OpenAsync(string.Format("https://www.dalmedor.example/{0}.aspx?id={1}&from=joggapp"
                         , (id < 10000) ? "Artiklar/Artikel" : "Bloggar/BloggInlagg", id), BrowserLaunchMode.External);
                      break;
-                  case (int)FeedItemType.Blog:
+                  case (int)Enumerations.ItemType.BlogPost:
                      await Browser.OpenAsync($"https://www.dalmedor.example/Bloggar/BloggInlagg.aspx?id={id}&from=joggapp", BrowserLaunchMode.External);
                      break;
-                  case (int)FeedItemType.Forum:
+                  case (int)Enumerations.ItemType.ForumPost:
                      await Browser.OpenAsync($"https://www.dalmedor.example/Forum/Trad.aspx?post={id}&from=joggapp", BrowserLaunchMode.External);
                      break;
-                  case (int)FeedItemType.Workout:
+                  case (int)Enumerations.ItemType.Workout:
                      await Shell.Current.GoToAsync($"{nameof(WorkoutDisplayPage)}?workoutId={id}");
                      break;
                   default:
@@ -369,6 +370,28 @@ namespace dalmedor.Views
          {
             ShowSpinner("Sparar kommentaren...");
             Device.StartTimer(TimeSpan.FromMilliseconds(25), () => { CommentSend(); return false; } );
+         }
+      }
+
+      private async void CommentSend()
+      {
+         string text = CommentInput.Text.Trim();
+         FeedItem feedItem = (FeedItem)SendCommentButton.CommandParameter;
+
+         if (await ApiService.AddCommentAsync(DalmedorUserId, feedItem.ItemId, (int)feedItem.ItemType, text))
+         {
+            // The item's command is run only after the API call succeeds, so the comment shows
+            // locally only once it has been saved.
+            feedItem.CommentCommand.Execute(new FeedItem.CommentParam { Item = feedItem, Text = text });
+            SpinnerText.Text = "";
+            SpinnerOverlay.IsVisible = false;
+            ShowConfirmation("\uF058", Color.Green, "Kommentaren har sparats", 2);
+            CommentInput.Text = string.Empty;
+         }
+         else
+         {
+            SpinnerOverlay.IsVisible = false;
+            await App.Current.MainPage.DisplayAlert("Kunde inte spara kommentaren", null, "OK");
          }
       }
 

@@ -15,8 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(PeId), "peId")]
     public partial class TrackingPage : ContentPage, IQueryAttributable
     {
         private void DoStart()
@@ -24,11 +22,13 @@ namespace dalmedor.Views
             Countdown.IsVisible = false;
             MainContent.Opacity = 1.0;
             Start.IsVisible = false;
+            Add.IsVisible = !isRace;
             // Races cannot be paused or lapped. The manual stop button appears only when the race
             // does not end by itself at its target.
             Pause.IsVisible = !isRace;
             Lap.IsVisible = !isRace;
             RaceStop.IsVisible = isRace && !stopAtTarget;
+            RaceFlag.IsVisible = isRace && stopAtTarget;
             RemainingWrapper.IsVisible = isRace && stopAtTarget;
             RemainingDistance.IsVisible = targetDistanceMeters > 0;
             RemainingTime.IsVisible = targetDurationSeconds > 0;
@@ -40,12 +40,9 @@ namespace dalmedor.Views
                 PaceUnit.Text = TextUtils.Translate("Tracking_AheadOfPacer");
             }
 
-            // Sport 2 announces and auto-laps every kilometer; every other sport does so every
-            // minute.
-            speechSettings.Interval =  (selectedSport == 2)
-                ? IntervalEnum.EveryKilometer : IntervalEnum.EveryMinute;
-            autolapSettings.Interval = (selectedSport == 2)
-                ? IntervalEnum.EveryKilometer : IntervalEnum.EveryMinute;
+            // Announcements and auto-laps come every kilometer (IntervalEnum has distances only).
+            speechSettings.Interval = IntervalEnum.Kilometer;
+            autolapSettings.Interval = IntervalEnum.Kilometer;
 
             // Haptics and vibration are best effort; a failure on devices without support must not
             // stop the workout from starting.
@@ -242,7 +239,10 @@ namespace dalmedor.Views
                     {
                         OkOverlay.IsVisible = false;
                         if (!isRace && !wasRace)
+                        {
                             Shell.Current.GoToAsync($"{nameof(WorkoutDisplayPage)}?workoutId={dalmedorWorkoutId}");
+                            ResetPage(true);
+                        }
                         
                         wasRace = false;
                         return false;
@@ -433,7 +433,7 @@ namespace dalmedor.Views
                     // Goes negative once Meters passes the target, which only happens without
                     // stopAtTarget since otherwise the race finishes at the target.
                     var remainingMeters = targetDistanceMeters - Meters;
-                    Remaining.Text = DistanceUtils.MetersToKm(remainingMeters);
+                    RemainingDistance.Text = DistanceUtils.MetersToKm(remainingMeters);
 
                     // Gauge width scales with progress across the display width minus a 20 px
                     // margin, so half the target distance fills half that width. It is not capped
@@ -445,7 +445,7 @@ namespace dalmedor.Views
                 if (targetDurationSeconds > 0)
                 {
                     var remainingSeconds = targetDurationSeconds - elapsedTime;
-                    Remaining.Text = TimeUtils.SecondsToTimeString(remainingSeconds);
+                    RemainingTime.Text = TimeUtils.SecondsToTimeString(remainingSeconds);
 
                     // Casts to double so the ratio is not integer division, which would stay 0
                     // until the target is reached.

@@ -1,8 +1,6 @@
-using dalmedor.Abstractions;
 using dalmedor.Helpers;
 using dalmedor.Models;
 using dalmedor.Services;
-using dalmedor.Views.Popup;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,8 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty("PeId", "peId")]
     public partial class TrackingPage : ContentPage, IQueryAttributable
     {
         private void HandleBackNavigation ()

@@ -1,14 +1,15 @@
-using dalmedor.Controls;
+using dalmedor.Messages;
 using dalmedor.Models;
+using dalmedor.Models.Speech;
 using dalmedor.Models.Tracking;
 using dalmedor.Models.TrainingPlans;
 using dalmedor.Services;
-using dalmedor.TextToSpeech;
 using dalmedor.Utils;
 using Newtonsoft.Json;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -24,6 +25,282 @@ namespace dalmedor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrackingPage : ContentPage, IQueryAttributable
     {
+        private int peId;
+
+        /// <summary>
+        /// Shell sets this from the "peId" query parameter (a planned training to do now), which
+        /// loads that plan entity.
+        /// </summary>
+        public int PeId
+        {
+            get => peId;
+            set
+            {
+                peId = value;
+                SetPersonalEntityAsync();
+            }
+        }
+
+        private int DalmedorUserId;
+        private int RegistrationId;
+        private int TestDistance;
+
+        private Person user;
+        private Registration registration;
+        private Race Race;
+        private PersonalTrainingPlanEntity Entity;
+        private SpeechSettings speechSettings;
+        private AutolapSettings autolapSettings;
+        private ILocationConsent locationConsent;
+        private ActivityService activityService;
+        private System.Timers.Timer trackerTimer;
+        private CancellationTokenSource cts;
+        private Position position;
+        private Polyline track = new Polyline
+        {
+            StrokeColor = Color.FromHex("ff60d7"),
+            StrokeWidth = 3,
+        };
+
+        /// <summary>
+        /// Largest accepted GPS accuracy, in meters, of the fix that enables Start.
+        /// </summary>
+        private readonly double MIN_REQUIRED_ACCURACY = 30;
+
+        private int selectedSport;
+        private bool TrackerIsRunning;
+        private bool haveMap;
+        private bool isRace;
+        private bool wasRace;
+        private bool isRaceFinished;
+        private bool stopAtTarget;
+        private bool hasPacer;
+        private bool isFlipMapHintDispalyed;
+        private double Meters;
+        private double stopMeters;
+        private double targetDistanceMeters;
+        private int targetDurationSeconds;
+        private int seconds;
+        private int stopSeconds;
+        private int elapsedTime;
+        private int pacerSeconds;
+        private int pacerDiffSeconds;
+        private int countdownCounter;
+        private DateTime startTime;
+        private DateTime pauseStart;
+        private double SportPosX;
+        private double SoundPosX;
+        private double AddWoPosX;
+
+        public TrackingPage()
+        {
+            InitializeComponent();
+
+            user = Person.GetUser();
+            DalmedorUserId = user.DalmedorId;
+            speechSettings = new SpeechSettings(true, true, true, true, true, true, IntervalEnum.Kilometer);
+            autolapSettings = new AutolapSettings(true, IntervalEnum.Kilometer);
+
+            SetSelectorPositions();
+            SetSound(Preferences.Get("SoundOn", true));
+            SetSport(Preferences.Get("lastUsedSport", 1));
+            // Start waits for a GPS fix (InitLocation).
+            EnableStart(false);
+        }
+
+        /// <summary>
+        /// "regId" and "testDistance" come from the race start (RacePage), and come back as 0 from
+        /// the finish page. A negative regId is a test race of sport -regId.
+        /// </summary>
+        public void ApplyQueryAttributes(IDictionary<string, string> query)
+        {
+            if (query.TryGetValue("regId", out string regId))
+            {
+                RegistrationId = int.Parse(regId);
+            }
+            if (query.TryGetValue("testDistance", out string testDistance))
+            {
+                TestDistance = int.Parse(testDistance);
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            HandleBackNavigation();
+            return true;
+        }
+
+        /// <summary>
+        /// Centres the map on the current position and enables Start once the fix is good enough.
+        /// </summary>
+        private void DisplayCurLoc()
+        {
+            InitLocation();
+        }
+
+        private void EnableStart(bool enable)
+        {
+            Start.IsEnabled = enable;
+        }
+
+        /// <summary>
+        /// The four buttons of the bottom bar, in the order CloseSelectors takes their panels.
+        /// </summary>
+        private void EnableButtons(bool sport, bool sound, bool settings, bool add)
+        {
+            SportSelector.IsEnabled = sport;
+            SoundSelector.IsEnabled = sound;
+            WorkoutSettings.IsEnabled = settings;
+            AddWorkout.IsEnabled = add;
+        }
+
+        /// <summary>
+        /// Looks up the user's registration with the id RegistrationId and caches it for the finish
+        /// page. Without such a registration it is null.
+        /// </summary>
+        private void SetRegistration()
+        {
+            registration = null;
+            foreach (var r in ApiService.GetRegistrationsForPerson(user.Id))
+            {
+                if (r.Id == RegistrationId)
+                {
+                    registration = r;
+                    break;
+                }
+            }
+            CacheService.SetRegistration(registration);
+        }
+
+        private void UpdateLatLong(Location location)
+        {
+            LatLong.Text = $"{location.Latitude:F4} {location.Longitude:F4}";
+        }
+
+        /// <summary>
+        /// The route line is put on the map with its first point.
+        /// </summary>
+        private void DrawTrack(Position position)
+        {
+            if (track.Geopath.Count == 0)
+            {
+                map.MapElements.Add(track);
+            }
+            track.Geopath.Add(position);
+        }
+
+        public void StartClicked(object sender, EventArgs e)
+        {
+            EnableStart(false);
+            CountdownToStart(3);
+        }
+
+        public void PauseClicked(object sender, EventArgs e)
+        {
+            PauseTracker();
+            Pause.IsVisible = false;
+            Resume.IsVisible = true;
+        }
+
+        public void ResumeClicked(object sender, EventArgs e)
+        {
+            ResumeTracker();
+            Resume.IsVisible = false;
+            Pause.IsVisible = true;
+        }
+
+        public void StopClicked(object sender, EventArgs e)
+        {
+            StopClicked(false);
+        }
+
+        /// <summary>
+        /// In a race, stopping takes the result where it stands, as reaching the target does, and
+        /// cancel leaves the race unsaved. Outside a race the tracker pauses and the save overlay
+        /// asks what to do; cancel throws the workout away.
+        /// </summary>
+        private async void StopClicked(bool cancel)
+        {
+            if (isRace)
+            {
+                if (!cancel)
+                {
+                    stopMeters = Meters;
+                    stopSeconds = elapsedTime;
+                    if (DalmedorUserId != 0)
+                    {
+                        SaveWorkout();
+                    }
+                }
+                FinishRace(!cancel);
+                return;
+            }
+
+            if (TrackerIsRunning)
+            {
+                PauseTracker();
+            }
+            if (!cancel)
+            {
+                SaveOverlay.IsVisible = true;
+                return;
+            }
+            if (locationConsent != null)
+            {
+                await locationConsent.StopLocationUpdates();
+            }
+            ResetPage(true);
+        }
+
+        public void SaveWorkoutClicked(object sender, EventArgs e)
+        {
+            SaveWorkout();
+        }
+
+        public void ResumeWorkoutClicked(object sender, EventArgs e)
+        {
+            SaveOverlay.IsVisible = false;
+            ResumeClicked(sender, e);
+        }
+
+        public void DiscardWorkoutClicked(object sender, EventArgs e)
+        {
+            SaveOverlay.IsVisible = false;
+            StopClicked(true);
+        }
+
+        /// <summary>
+        /// Puts the shown stats, route and buttons back as before a start (the counters are reset
+        /// by the next start). isRace is cleared, so a caller that needs it afterwards keeps it in
+        /// wasRace first.
+        /// </summary>
+        private void ResetPage(bool enableStart)
+        {
+            MessagingCenter.Unsubscribe<LocationMessage>(this, "Location");
+            MessagingCenter.Unsubscribe<StopServiceMessage>(this, "ServiceStopped");
+            MessagingCenter.Unsubscribe<LocationErrorMessage>(this, "LocationError");
+            MessagingCenter.Unsubscribe<LocationMessage>(this, "NoLocation");
+
+            isRace = false;
+            stopAtTarget = false;
+            Time.Text = Pace.Text = AvgPace.Text = "0:00";
+            Dist.Text = "0";
+            DistUnit.Text = "meter";
+            track.Geopath.Clear();
+            map.MapElements.Clear();
+            map.Pins.Clear();
+
+            Add.IsVisible = false;
+            Resume.IsVisible = false;
+            Start.IsVisible = true;
+            EnableStart(enableStart);
+        }
+
+        public void MapFlipHintClicked(object sender, EventArgs e)
+        {
+            MapFlipHint.IsVisible = false;
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();

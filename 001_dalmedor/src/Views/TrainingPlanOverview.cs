@@ -17,7 +17,7 @@ namespace dalmedor.Views
         {
             Resources = new ResourceDictionary
             {
-                { "intToBool", new IntToBoolConverter() },
+                { "intToBool", new dalmedor.Converters.IntToBoolConverter() },
                 { "stringToBool", new StringToBoolConverter() },
                 { "notBool", new NotBoolConverter() },
                 { "htmlToUnicode", new HtmlToUnicode() },

@@ -5,13 +5,46 @@ using dalmedor.Resources;
 using dalmedor.Views;
 using dalmedor.Services;
 using Xamarin.CommunityToolkit.Extensions;
-using dalmedor.Resources.Extensions.ColorExtensions;
 
 namespace dalmedor.Views
 {
-	[QueryProperty("PlanId", "planId")]
 	public partial class TrainingPlanOverview : ContentPage
 	{
+		Label TitleBar;
+		IndicatorView indicatorView;
+		DatePicker dateSelector;
+
+		public int PlanId
+		{
+			set { BindingContext = new ViewModels.TrainingPlanOverviewViewModel(value); }
+		}
+
+		public TrainingPlanOverview()
+		{
+			InitializeComponent();
+		}
+
+		void OpenDateSelector(object sender, System.EventArgs e)
+		{
+			dateSelector.Focus();
+		}
+
+		async void StarInfo(object sender, System.EventArgs e)
+		{
+			await Xamarin.Essentials.Browser.OpenAsync("https://www.dalmedor.example/Medlemmar/Stjarnmedlemskap.aspx", Xamarin.Essentials.BrowserLaunchMode.External);
+		}
+
+		class ImageDataTemplate
+		{
+			public object[] parentValues;
+			public TrainingPlanOverview root;
+
+			public object LoadDataTemplate()
+			{
+				return CreateImageTemplate().CreateContent();
+			}
+		}
+
 		private static DataTemplate CreateImageTemplate()
 		{
 			// The factory runs once per item, giving each its own Image.

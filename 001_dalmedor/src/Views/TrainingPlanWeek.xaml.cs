@@ -1,7 +1,6 @@
 using System;
 using dalmedor.Models.TrainingPlans;
 using dalmedor.ViewModels;
-using dalmedor.Views.Calendar;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.UI.Views.Options;
-using dalmedor.Effects;
 using dalmedor.Views;
 using dalmedor.Models;
 using dalmedor.ViewModels;

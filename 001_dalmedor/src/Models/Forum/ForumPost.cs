@@ -16,6 +16,7 @@ namespace dalmedor.Models.Forum
     /// </summary>
     public class ForumPost : BaseViewModel
     {
+        public const string CommentTypeText = "text";
         public int Id { get; set; }
         public DateTime CreatedAt { get; set; }
         public string MessageText { get; set; }
@@ -60,7 +61,7 @@ namespace dalmedor.Models.Forum
                 // The server is skipped when offline. The local count and flag change only after
                 // the server reports success.
                 var sendToServer = Connectivity.NetworkAccess == NetworkAccess.Internet;
-                sendToServer = sendToServer && await ApiService.ToggleLikeAsync(Id, Person.GetUserDalmedorId(), (int)Common.Enums.LikeObjectType.ForumPost);
+                sendToServer = sendToServer && await ApiService.ToggleLikeAsync(Id, Person.GetUserDalmedorId(), (int)Enumerations.ItemType.ForumPost);
 
                 if (sendToServer)
                 {

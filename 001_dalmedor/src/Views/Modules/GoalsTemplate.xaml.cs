@@ -126,6 +126,7 @@ namespace dalmedor.Views.Modules
             GoalEdit.BindingContext = new Goal
             {
                 IsStarMember = Person.GetUserDalmedorId() > 0 && ApiService.GetDalmedorUser(Person.GetUserDalmedorId())?.IsStarMember == true,
+                DalmedorIds = new System.Collections.Generic.List<int>(),
             };
 
             GoalEdit.IsVisible = true;
@@ -168,15 +169,15 @@ namespace dalmedor.Views.Modules
             // Trophies skip the name checks below.
             if (editedGoal.TargetValue != null)
             {
-                if (editedGoal.TargetValue == "är du den snabbaste personen i världen på ca 20km?")
+                if (editedGoal.TargetValue.ToString() == "är du den snabbaste personen i världen på ca 20km?")
                 {
                     isATrophy = true;
                 }
-                if (editedGoal.TargetValue == "är du den ultimata flockledaren, bestigit alla fjällen i sverige på en säsong?")
+                if (editedGoal.TargetValue.ToString() == "är du den ultimata flockledaren, bestigit alla fjällen i sverige på en säsong?")
                 {
                     isATrophy = true;
                 }
-                if (editedGoal.TargetValue == "är du den som har spurtat hela vägen från lappland till sicilien under en säsong?")
+                if (editedGoal.TargetValue.ToString() == "är du den som har spurtat hela vägen från lappland till sicilien under en säsong?")
                 {
                     isATrophy = true;
                 }
@@ -235,7 +236,7 @@ namespace dalmedor.Views.Modules
 
             #region Validate GoalType
 
-            if (string.IsNullOrWhiteSpace(editedGoal.TargetValue))
+            if (editedGoal.TargetValue == 0)
             {
                 errorMessage += "\nMålsätningsvärde saknas\n";
                 this.editTargetValue.BackgroundColor = Color.MistyRose;

@@ -71,6 +71,26 @@ namespace dalmedor.Models.TrainingPlans.Enums
         Triathlon = 12,
 
         /// <summary>
+        /// Jogging training
+        /// </summary>
+        Jogging = 13,
+
+        /// <summary>
+        /// Long jogging training
+        /// </summary>
+        Long_jogging = 14,
+
+        /// <summary>
+        /// Running training
+        /// </summary>
+        Running = 15,
+
+        /// <summary>
+        /// Walking training
+        /// </summary>
+        Walking = 16,
+
+        /// <summary>
         /// Other traning type
         /// </summary>
         Other = 98,
