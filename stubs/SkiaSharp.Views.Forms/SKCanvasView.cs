@@ -8,9 +8,14 @@ namespace SkiaSharp.Views.Forms
     {
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
-        // Paints at once on a new surface of the view's size: its laid-out size, else its
-        // requested size, at least 1x1.
+        // Paints on the main thread, as a phone does after the call returns, on a new surface of
+        // the view's size: its laid-out size, else its requested size, at least 1x1.
         public void InvalidateSurface()
+        {
+            Device.BeginInvokeOnMainThread(Paint);
+        }
+
+        private void Paint()
         {
             var info = new SKImageInfo(Pixels(Width, WidthRequest), Pixels(Height, HeightRequest));
             using (var surface = SKSurface.Create(info))

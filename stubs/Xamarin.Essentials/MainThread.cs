@@ -1,14 +1,24 @@
 // Stands in for the phone's main (UI) thread dispatcher (Xamarin.Essentials MainThread): the
-// action runs at once on the calling thread.
+// action is posted to the main thread that Platform.Init (the Android part) names; before that it
+// runs at once on the calling thread.
 using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+[assembly: InternalsVisibleTo("Mono.Android")]
 
 namespace Xamarin.Essentials
 {
     public static class MainThread
     {
+        internal static SynchronizationContext Main;
+
         public static void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (Main == null)
+                action();
+            else
+                Main.Post(_ => action(), null);
         }
     }
 }

@@ -169,6 +169,6 @@ namespace dalmedor.ViewModels
         public float Distance { get; set; }
         public float Duration { get; set; }
         public string DistanceText => Distance == 0 ? "" : string.Format("{0:N1} km", Distance / 1000f);
-        public string DurationText => TimeUtils.SecondsToTimeString(Duration, true);
+        public string DurationText => TimeUtils.SecondsToTimeString(Duration);
     }
 }

@@ -13,6 +13,7 @@ namespace Xamarin.Essentials
         public static void Init(Activity activity, Bundle bundle)
         {
             CurrentActivity = activity;
+            MainThread.Main = System.Threading.SynchronizationContext.Current;
         }
 
         /// <summary>
