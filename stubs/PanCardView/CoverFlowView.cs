@@ -1,6 +1,7 @@
 // Stand-in for the PanCardView package (CoverFlowView): holds a view made from ItemTemplate for each
 // item of ItemsSource, with the item as its BindingContext; no panning, sliding or drawing.
 using System.Collections;
+using System.Collections.Specialized;
 using System.Linq;
 using PanCardView.Processors;
 using Xamarin.Forms;
@@ -80,17 +81,32 @@ namespace PanCardView
         static void OnItemsChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (CoverFlowView)bindable;
+            // A collection that changes later rebuilds the cards too.
+            if (oldValue is INotifyCollectionChanged oldItems)
+                oldItems.CollectionChanged -= view.OnCollectionChanged;
+            if (newValue is INotifyCollectionChanged newItems)
+                newItems.CollectionChanged += view.OnCollectionChanged;
+            view.Rebuild();
+        }
+
+        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Rebuild();
+        }
+
+        void Rebuild()
+        {
             var items = new StackLayout { Orientation = StackOrientation.Horizontal };
-            if (view.ItemsSource != null && view.ItemTemplate != null)
+            if (ItemsSource != null && ItemTemplate != null)
             {
-                foreach (var item in view.ItemsSource)
+                foreach (var item in ItemsSource)
                 {
-                    var card = (View)view.ItemTemplate.CreateContent();
+                    var card = (View)ItemTemplate.CreateContent();
                     card.BindingContext = item;
                     items.Children.Add(card);
                 }
             }
-            view.Content = items;
+            Content = items;
         }
     }
 }

@@ -7,7 +7,9 @@ using System.IO;
 using dalmedor.Models;
 using dalmedor.Services;
 using DalmedorServer;
+using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -48,8 +50,20 @@ namespace dalmedor.Tests
         {
             Assert.True(ApiService.SendMailWithCodeAsync(1, email).Result > 0);
             var person = ApiService.ValidatePasscodeAsync(1, email, MailedCode(email)).Result;
-            Preferences.Set("User", JsonConvert.SerializeObject(person, new JsonSerializerSettings { Error = (s, e) => e.ErrorContext.Handled = true }));
+            Preferences.Set("User", JsonConvert.SerializeObject(person, new JsonSerializerSettings { ContractResolver = new WithoutImageSources() }));
             return person;
+        }
+
+        // Reading Person.AvatarSource before Forms.Init would break Forms' image sources for the
+        // whole test process, so the stored person leaves it out.
+        sealed class WithoutImageSources : DefaultContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Ignored |= property.PropertyType == typeof(Xamarin.Forms.ImageSource);
+                return property;
+            }
         }
 
         public void Dispose()

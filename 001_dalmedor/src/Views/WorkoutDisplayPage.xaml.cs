@@ -290,6 +290,8 @@ namespace dalmedor.Views
                 OkOverlay.IsVisible = true;
                 // Navigates one level up and then back to this page, so the session loads again
                 // with the new comment. The OK banner hides itself after 2.5 s.
+                // The page is loaded from the workout cache, so the cached copy is refreshed first.
+                CacheService.SetWorkout(ApiService.GetWorkout(WorkoutId));
                 await Shell.Current.GoToAsync($"../{nameof(WorkoutDisplayPage)}?workoutId={WorkoutId}");
                 Device.StartTimer(TimeSpan.FromMilliseconds(2500), () =>
                 {
@@ -351,6 +353,7 @@ namespace dalmedor.Views
                 SpinnerOverlay.IsVisible = false;
                 SpinnerLabel.Text = "";
                 OkOverlay.IsVisible = true;
+                CacheService.SetWorkout(ApiService.GetWorkout(WorkoutId));
                 await Shell.Current.GoToAsync($"../{nameof(WorkoutDisplayPage)}?workoutId={WorkoutId}");
                 Device.StartTimer(TimeSpan.FromMilliseconds(2500), () =>
                 {

@@ -1,0 +1,104 @@
+// Calendar tab as a member uses it: the week's workouts and totals come from the server, and a
+// workout deleted from its row (after the confirmation alert) is gone from the server. Also Ui:
+// runs code on the app's main thread and waits there for what the app shows.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using AndroidHost;
+using dalmedor.ViewModels;
+using dalmedor.Views;
+using DalmedorServer;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace dalmedor.Tests
+{
+    /// <summary>Runs test code on the app's main thread, as a tap or a typed text would run.</summary>
+    static class Ui
+    {
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        public static Task<T> Run<T>(Func<T> func)
+        {
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                try { done.SetResult(func()); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
+
+        public static Task Run(Action action) => Run(() => { action(); return true; });
+
+        public static Task RunAsync(Func<Task> func) => Run(func).Unwrap();
+
+        /// <summary>Waits until the probe (run on the main thread) gives a value other than null/false.</summary>
+        public static async Task<T> Until<T>(Func<T> probe, string what)
+        {
+            var end = DateTime.UtcNow + Timeout;
+            while (true)
+            {
+                var value = await Run(probe);
+                if (value != null && !(value is bool b && !b))
+                    return value;
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("Waited in vain for " + what);
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>The open alert or action sheet with this title.</summary>
+        public static Task<OpenDialog> Dialog(string title) =>
+            Until(() => Dialogs.Open.LastOrDefault(d => d.Title == title), "dialog " + title);
+    }
+
+    [Collection("Api")]
+    public class CalendarJobTests
+    {
+        readonly ApiFixture api;
+
+        public CalendarJobTests(ApiFixture api)
+        {
+            this.api = api;
+        }
+
+        [Fact]
+        public async Task TheWeekShowsTheServersWorkoutsAndTotals_AndADeletedWorkoutLeavesTheServer()
+        {
+            var anna = api.LogIn("anna@test.se");
+            var store = api.Server.Store;
+            int workoutId;
+            lock (store)
+                workoutId = Store.Int(store.Add("workouts", JsonNode.Parse($@"{{ ""UserId"": {anna.DalmedorId}, ""DateTime"": ""{Store.Iso(DateTime.Today)}"",
+                    ""Name"": ""Veckans runda"", ""Sport"": {{ ""Id"": 0, ""Name"": ""Löpning"" }}, ""Distance"": 8000, ""Duration"": 2400 }}").AsObject(), "WorkoutId"), "WorkoutId");
+
+            var phone = Phone.Start(Console.Out, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync("//Calendar"));
+            var page = (CalendarPage)await phone.WaitForPage(p => p is CalendarPage, Ui.Timeout);
+
+            var week = await Ui.Run(() => (CalendarViewModel)page.BindingContext);
+            var workout = week.WeekWorkouts.Single(w => w.WorkoutId == workoutId);
+            Assert.Equal(("Veckans runda", 8000f), (workout.Name, workout.Distance));
+            // Other tests may have saved workouts this week too: the totals sum all of them.
+            Assert.Equal(("Totalt", week.WeekWorkouts.Count, week.WeekWorkouts.Sum(w => w.Distance)), (week.Totals[0].Name, week.Totals[0].Count, week.Totals[0].Distance));
+
+            // The row as the week list makes it from its template; its delete item is swiped and tapped.
+            await Ui.Run(() =>
+            {
+                var row = (SwipeView)((DataTemplate)page.Resources["workoutTemplate"]).CreateContent();
+                row.BindingContext = workout;
+                ((SwipeItemView)row.RightItems[1]).OnInvoked();
+            });
+            (await Ui.Dialog("Vill du verkligen radera passet?")).Answer("Ja, radera");
+
+            await Ui.Until(() => page.FindByName<Label>("ConfirmationText").Text == "Passet har raderats", "the deleted confirmation");
+            lock (store)
+                Assert.Null(store.Find("workouts", workoutId, "WorkoutId"));
+        }
+    }
+}

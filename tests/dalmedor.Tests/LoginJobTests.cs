@@ -1,0 +1,75 @@
+// Logging in as a new user does: with no stored person the app shows LoginPage; the e-mail typed
+// there makes the server "mail" a code, which is typed on LoginCodePage box by box. The right code
+// stores the person and opens AppShell; a wrong one shows the "Fel kod" alert and stores nothing.
+using System.IO;
+using System.Threading.Tasks;
+using AndroidHost;
+using dalmedor.Models;
+using dalmedor.Views;
+using Newtonsoft.Json;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace dalmedor.Tests
+{
+    [Collection("Api")]
+    public class LoginJobTests
+    {
+        const string Email = "erik@test.se";
+
+        readonly ApiFixture api;
+
+        public LoginJobTests(ApiFixture api)
+        {
+            this.api = api;
+        }
+
+        /// <summary>Starts the app with no stored person, types the address and waits for the code page.</summary>
+        async Task<(Phone, LoginCodePage)> AskForCode()
+        {
+            Preferences.Remove("User");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            var login = await phone.WaitForPage(p => p is LoginPage, Ui.Timeout);
+            await Ui.Run(() =>
+            {
+                var entry = login.FindByName<Entry>("Email");
+                entry.Text = Email;
+                entry.SendCompleted();
+            });
+            return (phone, (LoginCodePage)await phone.WaitForPage(p => p is LoginCodePage, Ui.Timeout));
+        }
+
+        static Task TypeCode(LoginCodePage page, int code) => Ui.Run(() =>
+        {
+            var digits = code.ToString("D6");
+            for (var i = 0; i < 6; i++)
+                page.FindByName<Entry>("Digit_" + i).Text = digits[i].ToString();
+        });
+
+        [Fact]
+        public async Task TheMailedCodeLogsInAndStoresThePerson()
+        {
+            var (phone, page) = await AskForCode();
+
+            await TypeCode(page, api.MailedCode(Email));
+
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            Assert.IsType<AppShell>(await Ui.Run(() => Application.Current.MainPage));
+            var person = JsonConvert.DeserializeObject<Person>(Preferences.Get("User", null));
+            Assert.Equal((202, Email, 22), (person.Id, person.Email, person.DalmedorId));
+        }
+
+        [Fact]
+        public async Task AWrongCodeShowsAnAlertAndStoresNoPerson()
+        {
+            var (_, page) = await AskForCode();
+
+            await TypeCode(page, (api.MailedCode(Email) + 1) % 1_000_000);
+
+            (await Ui.Dialog("Fel kod")).Answer("OK");
+            Assert.Same(page, await Ui.Run(() => Application.Current.MainPage));
+            Assert.Null(Preferences.Get("User", null));
+        }
+    }
+}
