@@ -20,6 +20,12 @@ namespace dalmedor.Tests
     {
     }
 
+    // ApiTests check the server's own data, so they get a server that no job test has changed.
+    [CollectionDefinition("ApiData", DisableParallelization = true)]
+    public class ApiDataCollection : ICollectionFixture<ApiFixture>
+    {
+    }
+
     public sealed class ApiFixture : IDisposable
     {
         readonly string oldUrl = Environment.GetEnvironmentVariable("DALMEDOR_URL");

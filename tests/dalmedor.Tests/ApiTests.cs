@@ -17,7 +17,7 @@ using Xunit;
 
 namespace dalmedor.Tests
 {
-    [Collection("Api")]
+    [Collection("ApiData")]
     public class ApiTests
     {
         readonly ApiFixture api;

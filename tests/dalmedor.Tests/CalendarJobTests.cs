@@ -2,7 +2,7 @@
 // workout deleted from its row (after the confirmation alert) is gone from the server. Also Ui:
 // runs code on the app's main thread and waits there for what the app shows.
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -50,6 +50,10 @@ namespace dalmedor.Tests
                 await Task.Delay(20);
             }
         }
+
+        /// <summary>The element and all below it (for controls that have no x:Name).</summary>
+        public static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
 
         /// <summary>The open alert or action sheet with this title.</summary>
         public static Task<OpenDialog> Dialog(string title) =>

@@ -36,7 +36,7 @@ namespace dalmedor.Tests
 
             var start = await Ui.Until(() => page.FindByName<Button>("Start") is var b && b.IsEnabled ? b : null, "Start enabled by a fix");
             await Ui.Run(start.SendClicked);
-            await Ui.Until(() => page.FindByName<Label>("Dist").Text != "0", "a distance run");
+            await Ui.Until(() => int.TryParse(page.FindByName<Label>("Dist").Text, out var meters) && meters > 0, "meters run");
             await Ui.Run(page.FindByName<Button>("Stop").SendClicked);
             await Ui.Until(() => page.FindByName<ContentView>("SaveOverlay").IsVisible, "the save overlay");
             await Ui.Run(page.FindByName<Button>("SaveWorkoutButton").SendClicked);
@@ -51,6 +51,9 @@ namespace dalmedor.Tests
                 var track = store.Find("activities", Store.Int(workout, "ActivityDataId"))["Trackpoints"].AsArray();
                 Assert.True(track.Count >= 2);
                 Assert.All(track, p => Assert.Equal(15.62, Store.Dbl(p, "Longitude")));
+                // The shared server's other tests count Anna's workouts: this one goes again.
+                store.Remove("workouts", w => w == workout);
+                store.Remove("activities", a => Store.Int(a, "Id") == Store.Int(workout, "ActivityDataId"));
             }
             Environment.SetEnvironmentVariable("DALMEDOR_GPS", null);
         }

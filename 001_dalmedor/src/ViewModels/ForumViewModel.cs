@@ -256,7 +256,7 @@ namespace dalmedor.ViewModels
             foreach (ForumThread newItem in newItems)
             {
                 // If this is a new thread with a new category - update the cache
-                if (!CategoryNames.ContainsKey(newItem.CategoryId))
+                if (CategoryNames?.ContainsKey(newItem.CategoryId) != true)
                 {
                     // Update the CategoryNames collection with the current category information
                     CategoryNames = await CacheService.GetForumCategoriesAsync(0);
