@@ -36,15 +36,7 @@ namespace dalmedor.Views
 
         private object LoadImageTemplate()
         {
-            var image = new Image
-            {
-                HeightRequest = 140,
-                Aspect = Aspect.AspectFit,
-                Margin = new Thickness(20, 0)
-            };
-            image.SetBinding(Image.SourceProperty, "ImageUrl");
-
-            return new ContentView { Content = image };
+            return TrainingPlanOverview.CreateImageTemplate().CreateContent();
         }
 
         private void InitializeComponent()

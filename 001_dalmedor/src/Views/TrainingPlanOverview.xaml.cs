@@ -45,7 +45,7 @@ namespace dalmedor.Views
 			}
 		}
 
-		private static DataTemplate CreateImageTemplate()
+		internal static DataTemplate CreateImageTemplate()
 		{
 			// The factory runs once per item, giving each its own Image.
 			return new DataTemplate(() =>

@@ -161,21 +161,21 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    /// <summary>The stand-in phone's screen: 1080 x 2340 pixels at density 2.75, held upright.</summary>
+    /// <summary>The stand-in phone's screen, as Essentials' DeviceDisplay gives it, held upright.</summary>
     sealed class AndroidDeviceInfo : DeviceInfo
     {
-        const double Density = 2.75;
+        static readonly Xamarin.Essentials.DisplayInfo Screen = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
 
         public AndroidDeviceInfo()
         {
             CurrentOrientation = DeviceOrientation.Portrait;
         }
 
-        public override Size PixelScreenSize => new Size(1080, 2340);
+        public override Size PixelScreenSize => new Size(Screen.Width, Screen.Height);
 
-        public override Size ScaledScreenSize => new Size(1080 / Density, 2340 / Density);
+        public override Size ScaledScreenSize => new Size(Screen.Width / Screen.Density, Screen.Height / Screen.Density);
 
-        public override double ScalingFactor => Density;
+        public override double ScalingFactor => Screen.Density;
     }
 
     /// <summary>The app's private storage (UriImageSource keeps its image cache there).</summary>
