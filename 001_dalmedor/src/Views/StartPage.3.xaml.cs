@@ -6,16 +6,12 @@ using dalmedor.Services;
 using dalmedor.ViewModels;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.Markup;
 using Color = Xamarin.Forms.Color;
 using Xamarin.Forms;
-using static dalmedor.ViewModels.FunctionalSettingsViewModel;
-using PanCardView.EventArgs;
 using Newtonsoft.Json;
 using System.Timers;
 using System.Linq.Expressions;
 using SkiaSharp.Views.Forms;
-using dalmedor.Enums;
 using System.Runtime.CompilerServices;
 
 namespace dalmedor.Views;
@@ -43,6 +39,7 @@ public partial class StartPage : ContentPage
             }
             else
             {
+                SpinnerOverlay.IsVisible = false;
                 await App.Current.MainPage
                     .DisplayAlert("Kunde inte spara kommentaren", null, "OK");
             }
@@ -79,25 +76,5 @@ public partial class StartPage : ContentPage
             }
 
         }
-    }
-    void ShowConfirmation(string icon, Color iconColor, string text, double delaySeconds)
-    {
-        ConfirmationIcon.Text = icon;
-        ConfirmationIcon.TextColor = iconColor;
-        ConfirmationText.Text = text;
-        // An empty text hides the label, leaving only the icon.
-        ConfirmationText.IsVisible = !string.IsNullOrEmpty(text);
-        ConfirmOverlay.IsVisible = true;
-
-        Device.StartTimer(
-            TimeSpan.FromSeconds(delaySeconds), () =>
-            {
-                // Returning false makes this a one-shot timer, so the overlay hides once after
-                // delaySeconds. Overlapping calls each start their own timer, so an earlier timer
-                // can hide a later confirmation early.
-                ConfirmOverlay.IsVisible = false;
-                return false;
-            }
-        );
     }
 }

@@ -37,6 +37,11 @@ namespace dalmedor.Views
          DalmedorUserId = person.DalmedorId;
 
          InitializeComponent();
+         // The lists' rows come from the templates in StartPage.4/.5/.7/.8.
+         newsCarousel.ItemTemplate = new DataTemplate(new NewsTemplate { root = this }.LoadDataTemplate);
+         BindableLayout.SetItemTemplate(GoalsCollection, new DataTemplate(new fm { root = this }.LoadDataTemplate));
+         BindableLayout.SetItemTemplate(ResultsCollection, new DataTemplate(new fq { root = this }.LoadDataTemplate));
+         Resources["commentTemplate"] = CreateCommentTemplate();
 
          // A DalmedorId of 0 forces the races tab (Pos 2) and hides the tab slider, so such a user
          // can never switch to either feed; the saved slider position is ignored.
@@ -71,6 +76,21 @@ namespace dalmedor.Views
          NoInternetAvailable = Connectivity.NetworkAccess != NetworkAccess.Internet;
          Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
          SetInternetVisibilty(NoInternetAvailable);
+      }
+
+      private sealed partial class NewsTemplate
+      {
+         internal StartPage root;
+      }
+
+      private sealed partial class fm
+      {
+         internal StartPage root;
+      }
+
+      private sealed partial class fq
+      {
+         internal StartPage root;
       }
 
       private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
@@ -369,29 +389,7 @@ namespace dalmedor.Views
          if (!string.IsNullOrEmpty(CommentInput.Text))
          {
             ShowSpinner("Sparar kommentaren...");
-            Device.StartTimer(TimeSpan.FromMilliseconds(25), () => { CommentSend(); return false; } );
-         }
-      }
-
-      private async void CommentSend()
-      {
-         string text = CommentInput.Text.Trim();
-         FeedItem feedItem = (FeedItem)SendCommentButton.CommandParameter;
-
-         if (await ApiService.AddCommentAsync(DalmedorUserId, feedItem.ItemId, (int)feedItem.ItemType, text))
-         {
-            // The item's command is run only after the API call succeeds, so the comment shows
-            // locally only once it has been saved.
-            feedItem.CommentCommand.Execute(new FeedItem.CommentParam { Item = feedItem, Text = text });
-            SpinnerText.Text = "";
-            SpinnerOverlay.IsVisible = false;
-            ShowConfirmation("\uF058", Color.Green, "Kommentaren har sparats", 2);
-            CommentInput.Text = string.Empty;
-         }
-         else
-         {
-            SpinnerOverlay.IsVisible = false;
-            await App.Current.MainPage.DisplayAlert("Kunde inte spara kommentaren", null, "OK");
+            Device.StartTimer(TimeSpan.FromMilliseconds(25), () => { SendCommentButtonClicked(sender, e); return false; } );
          }
       }
 
