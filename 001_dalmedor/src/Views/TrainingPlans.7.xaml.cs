@@ -1,4 +1,3 @@
-using dalmedor.Models;
 using dalmedor.Services;
 using dalmedor.ViewModels;
 using Syncfusion.SfChart.XForms;
@@ -7,7 +6,6 @@ using Xamarin.Forms;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(Pos), "pos")]
     public partial class TrainingPlans : ContentPage
     {
         void LoadDataTemplate()
