@@ -12,12 +12,6 @@ namespace Xamarin.CommunityToolkit
     internal static class NamespacePlaceholder { }
 }
 
-namespace Xamarin.CommunityToolkit.Effects
-{
-    // Keeps the imported namespace in existence.
-    internal static class NamespacePlaceholder { }
-}
-
 namespace Xamarin.CommunityToolkit.UI.Views.Options
 {
     // Keeps the imported namespace in existence.

@@ -35,6 +35,7 @@ namespace dalmedor.Views
         public TrainingPlanDetails()
         {
             InitializeComponent();
+            carousel.ItemTemplate = CreateImageTemplate();
         }
 
         async private void OnCloseClicked(object sender, EventArgs e)
