@@ -1,6 +1,5 @@
 using dalmedor.Models;
 using dalmedor.Services;
-using dalmedor.Views.BaseContentPages;
 using Syncfusion.Licensing;
 using Syncfusion.SfChart.XForms;
 using System;
@@ -12,38 +11,8 @@ using Xamarin.Forms;
 
 namespace dalmedor.Views
 {
-    [QueryProperty("_userId", "userId")]
     public partial class UserPage : ContentPage
     {
-        public UserPage()
-        {
-            InitializeComponent();
-
-            SyncfusionLicenseProvider.RegisterLicense("YOUR-SYNCFUSION-LICENSE-KEY");
-        }
-
-        private void ShowConfirmation(string icon, Color iconColor, string text, double seconds)
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                ConfirmationIcon.Text = icon;
-                ConfirmationIcon.TextColor = iconColor;
-                ConfirmationText.Text = text;
-                // A null or empty text hides the label, leaving the icon alone.
-                ConfirmationText.IsVisible = !string.IsNullOrEmpty(text);
-                ConfirmOverlay.IsVisible = true;
-            });
-
-            // Timer callback returning false makes it fire once; it runs on the UI thread, so
-            // hiding the overlay needs no dispatch. Each call starts its own timer, so an earlier
-            // one can hide a later confirmation early.
-            Device.StartTimer(TimeSpan.FromSeconds(seconds), () =>
-            {
-                ConfirmOverlay.IsVisible = false;
-                return false;
-            });
-        }
-
         private async void SaveComment()
         {
             if (await ApiService.AddCommentAsync(DalmedorUserId, ThisItemId, ThisItemType, CommentInput.Text))

@@ -1,31 +1,19 @@
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.Markup;
+using Xamarin.Forms.Xaml;
 using System;
-using static Xamarin.CommunityToolkit.Markup.GridRowsColumns;
 using Xamarin.CommunityToolkit.Effects;
 using SkiaSharp;
 using dalmedor.Views;
 using dalmedor.Models;
 using dalmedor.Resources;
 using PanCardView.Extensions;
-using dalmedor.Services.Intervals;
 using Xamarin.Essentials;
-using static dalmedor.Resources.TagsStyle;
 
 namespace dalmedor.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(_userId), "userId")]
     public partial class UserPage : ContentPage
     {
-        /// <summary>
-        /// Write-only target for the "userId" query parameter; it forwards the value to UserId.
-        /// </summary>
-        public string _userId
-        {
-            set { UserId = value; }
-        }
-
         /// <summary>
         /// Page resources take precedence over application resources. A missing key makes the
         /// application indexer throw, and a non-converter value makes the cast throw.
@@ -112,7 +100,7 @@ namespace dalmedor.Views
                 BackgroundColor = Color.FromHex("#F3F3F3"),
                 Content = CreateSwipeIcon("\uF164", Color.Green, new Thickness(9, 7, 9, 0), 26, -2)
             };
-            swipeLike.Invoked += LikeWorkout;
+            swipeLike.Invoked += LikeWorkout_Invoked;
             // Each swipe action receives the workout id as its command parameter; the handlers
             // identify the workout from it.
             swipeLike.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId");
@@ -124,14 +112,14 @@ namespace dalmedor.Views
                 Content = CreateSwipeIcon("\uF4AD", Color.YellowGreen, new Thickness(0, 7, 0, 0), 28)
             };
             swipeComment.Invoked += CommentWorkout;
-            swipeComment.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId");
+            swipeComment.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId", stringFormat: "7|{0}");
 
             var swipeDelete = new SwipeItemView
             {
                 BackgroundColor = Color.FromHex("#F3F3F3"),
                 Content = CreateSwipeIcon("\uF2ED", Color.Red, new Thickness(9, 7, 9, 0), 26)
             };
-            swipeDelete.Invoked += DeleteWorkout;
+            swipeDelete.Invoked += DeleteWorkout_Invoked;
             swipeDelete.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId");
             // Delete and edit are visible only on the viewer's own workouts.
             swipeDelete.SetBinding(VisualElement.IsVisibleProperty, "IsMine");
@@ -368,7 +356,7 @@ namespace dalmedor.Views
 
             // Each item gets its own name scope, so every templated copy resolves the swipe item
             // names to its own instances; StyleId carries the same names.
-            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
             Xamarin.Forms.Internals.NameScope.SetNameScope(itemLayout, nameScope);
             nameScope.RegisterName("SwipeLike", swipeLike);
             swipeLike.StyleId = "SwipeLike";

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.StyleSheets;
-using dalmedor.Models;
 using dalmedor.ViewModels;
 using dalmedor.Services;
 using System.Net.Http;
@@ -35,16 +33,16 @@ namespace dalmedor.Views
         public UserPage()
         {
             InitializeComponent();
+            Workouts.ItemTemplate = new DataTemplate(CreateWorkoutItemView);
         }
 
         /// <summary>
         /// This path sets neither UserId nor the connectivity handler, so UserId stays 0 unless
         /// LoadUser runs later.
         /// </summary>
-        public UserPage(int userId)
+        public UserPage(int userId) : this()
         {
             DalmedorUserId = CacheService.GetPerson().DalmedorId;
-            InitializeComponent();
             this.BindingContext = new UserViewModel(userId);
             InfoContainer.HeightRequest = App.DisplayHeightPx - 350;
         }
@@ -147,11 +145,11 @@ namespace dalmedor.Views
             if (!string.IsNullOrEmpty(CommentInput.Text))
             {
                 ShowSpinner("Sparar kommentaren...");
-                // The 25 ms timer returns to the UI loop before CommentSend runs, so the spinner
+                // The 25 ms timer returns to the UI loop before SaveComment runs, so the spinner
                 // is drawn first. Returning false makes the timer run once.
                 Device.StartTimer(TimeSpan.FromMilliseconds(25), () =>
                 {
-                    CommentSend();
+                    SaveComment();
                     return false;
                 });
             }
@@ -227,93 +225,6 @@ namespace dalmedor.Views
         {
             isInfoOpen = !isInfoOpen;
             InfoContainer.IsVisible = isInfoOpen;
-        }
-
-        private async void CommentSend()
-        {
-            if (await ApiService.AddCommentAsync(DalmedorUserId, ThisItemId, ThisItemType, CommentInput.Text))
-            {
-                // Spinner is cleared only on success; the failure branch leaves it as it was.
-                SpinnerText.Text = "";
-                SpinnerOverlay.IsVisible = false;
-                ShowConfirmation("\uF058", Color.Green, "Kommentaren har sparats", 2);
-            }
-            else
-            {
-                await Application.Current.MainPage.DisplayAlert("Kunde inte spara kommentaren", null, "OK");
-            }
-        }
-
-        private async void DeleteWorkout_Invoked(object sender, EventArgs e)
-        {
-            if (!await DisplayAlert("Vill du verkligen radera passet?", "Detta går inte att ångra", "Ja, radera", "Nej, avbryt"))
-                return;
-
-            SpinnerOverlay.IsVisible = true;
-
-            SwipeItemView swipeItem = (SwipeItemView)sender;
-            if (ApiService.DeleteWorkout((int)swipeItem.CommandParameter))
-            {
-                // Takes the SwipeView two levels above the swipe item; a different template
-                // nesting breaks this cast.
-                SwipeView swipeView = (SwipeView)swipeItem.Parent.Parent;
-                await swipeView.FadeTo(0, 500);
-                // Clearing the content hides the row after the fade, and opacity is reset to 1 so
-                // the emptied SwipeView is left fully opaque again.
-                swipeView.Content = null;
-                swipeView.Opacity = 1;
-
-                SpinnerOverlay.IsVisible = false;
-                ShowConfirmation("\uF2ED", Color.DarkGray, "Passet har raderats", 2);
-            }
-            else
-            {
-                SpinnerOverlay.IsVisible = false;
-                await DisplayAlert("Passet kunde inte raderas", null, "OK");
-            }
-        }
-
-        private async void LikeWorkout_Invoked(object sender, EventArgs e)
-        {
-            int workoutId = (int)((SwipeItemView)sender).CommandParameter;
-            bool alreadyLiked = false;
-
-            // Blocks the UI thread until the workout is fetched, so the page stays unresponsive
-            // for the whole request.
-            Workout workout = Task.Run(() => ApiService.GetWorkoutAsync(workoutId)).Result;
-            // A returned workout with a different id ends the handler with no message to the user.
-            if (workout.WorkoutId != workoutId)
-                return;
-
-            foreach (DalmedorUser like in workout.Likes)
-            {
-                if (like.Id == DalmedorUserId)
-                {
-                    alreadyLiked = true;
-                    break;
-                }
-            }
-
-            // Only an existing like asks for confirmation; adding a like goes straight to the
-            // toggle.
-            bool proceed = !alreadyLiked
-                || await Application.Current.MainPage.DisplayAlert("Sluta gilla?", "Du gillar det här passet. Vill du ta bort din gillamarkering?", "Ja, ta bort", "Nej, behåll");
-            if (!proceed)
-                return;
-
-            if (await ApiService.ToggleLikeAsync(workoutId, DalmedorUserId, 7))
-            {
-                // alreadyLiked holds the state before the toggle, so true means the like was just
-                // removed.
-                if (alreadyLiked)
-                    ShowConfirmation("\uF057", Color.DarkGray, "Gillamarkeringen har tagits bort", 2);
-                else
-                    ShowConfirmation("\uF164", Color.Green, null, 2);
-            }
-            else
-            {
-                await Application.Current.MainPage.DisplayAlert("Hoppsan!", "Det gick inte att ändra gilla-status just nu. Försök igen om ett tag.", "OK");
-            }
         }
     }
 }

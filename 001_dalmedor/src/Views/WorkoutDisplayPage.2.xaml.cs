@@ -1,5 +1,4 @@
 using dalmedor.Models;
-using dalmedor.TabbedMapPage;
 using dalmedor.ViewModels;
 using Syncfusion.SfChart.XForms;
 using Xamarin.CommunityToolkit.Extensions;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(_workoutId), "workoutId")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WorkoutDisplayPage : ContentPage
     {

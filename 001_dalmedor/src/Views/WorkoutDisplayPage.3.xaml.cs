@@ -12,7 +12,6 @@ using Xamarin.Forms;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(_workoutId), "workoutId")]
     public partial class WorkoutDisplayPage : ContentPage
     {
         /// <summary>
@@ -108,6 +107,111 @@ namespace dalmedor.Views
 
                 return grid;
             });
+        }
+
+        /// <summary>
+        /// Row layout: a 50-unit avatar on the left and a name label filling the rest of the row.
+        /// </summary>
+        private DataTemplate CreateUserRowTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid
+                {
+                    RowSpacing = 0,
+                    Margin = new Thickness(0, 5)
+                };
+                grid.RowDefinitions.Add(new RowDefinition { Height = 50 });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+                grid.Children.Add(CreateUserAvatar());
+
+                var nameLabel = new Label
+                {
+                    FontFamily = "Regular",
+                    VerticalTextAlignment = TextAlignment.Center,
+                    Margin = new Thickness(10, 0, 0, 0)
+                };
+                Grid.SetColumn(nameLabel, 1);
+                nameLabel.SetBinding(Label.TextProperty, new Binding("Name", converter: GetResourceConverter("htmlToUnicode")));
+                grid.Children.Add(nameLabel);
+
+                return grid;
+            });
+        }
+
+        /// <summary>
+        /// Tile layout: a 50-unit avatar with a single-line first name below it. The -5 side
+        /// margins let the name run a little wider than the 50-unit column.
+        /// </summary>
+        private DataTemplate CreateUserTileTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid
+                {
+                    RowSpacing = 0,
+                    Margin = new Thickness(0)
+                };
+                grid.RowDefinitions.Add(new RowDefinition { Height = 50 });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 50 });
+
+                grid.Children.Add(CreateUserAvatar());
+
+                var firstNameLabel = new Label
+                {
+                    FontFamily = "Regular",
+                    FontSize = 12,
+                    MaxLines = 1,
+                    LineBreakMode = LineBreakMode.NoWrap,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    Margin = new Thickness(-5, 5, -5, 15)
+                };
+                Grid.SetRow(firstNameLabel, 1);
+                firstNameLabel.SetBinding(Label.TextProperty, new Binding("FirstName", converter: GetResourceConverter("htmlToUnicode")));
+                grid.Children.Add(firstNameLabel);
+
+                return grid;
+            });
+        }
+
+        private AvatarView CreateUserAvatar()
+        {
+            var avatar = new AvatarView
+            {
+                Color = Color.FromHex("#999999"),
+                TextColor = Color.White,
+                FontFamily = "Light",
+                Size = 50
+            };
+            // Items bound to these templates need Initials, ImageSource and Id properties.
+            avatar.SetBinding(AvatarView.TextProperty, "Initials");
+            avatar.SetBinding(AvatarView.SourceProperty, "ImageSource");
+
+            var tapGesture = new TapGestureRecognizer();
+            tapGesture.Tapped += ShowUser;
+            tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Id");
+            avatar.GestureRecognizers.Add(tapGesture);
+
+            return avatar;
+        }
+
+        /// <summary>
+        /// The page's own resources are searched before the application's. A key that is missing or
+        /// not a converter gives null, and the binding then runs without a converter.
+        /// </summary>
+        private IValueConverter GetResourceConverter(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value as IValueConverter;
+
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value as IValueConverter;
+
+            return null;
         }
 
         /// <summary>

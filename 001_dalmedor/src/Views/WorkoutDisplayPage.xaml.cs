@@ -32,11 +32,15 @@ namespace dalmedor.Views
         public WorkoutDisplayPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(DataFields, CreateStatTemplate());
+            BindableLayout.SetItemTemplate(Images, CreateWorkoutImageTemplate());
+            BindableLayout.SetItemTemplate(Equipments, CreateParticipantTemplate());
+            BindableLayout.SetItemTemplate(Friends, CreateUserRowTemplate());
+            BindableLayout.SetItemTemplate(Likes, CreateUserTileTemplate());
         }
 
-        public WorkoutDisplayPage(int workoutId)
+        public WorkoutDisplayPage(int workoutId) : this()
         {
-            InitializeComponent();
             LoadWorkout(workoutId);
         }
 
