@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using AndroidHost;
+using dalmedor.Tags;
 using dalmedor.ViewModels;
 using dalmedor.Views;
 using DalmedorServer;
@@ -36,8 +37,14 @@ namespace dalmedor.Tests
             var thread = await Ui.Until(() => threads.FirstOrDefault(t => t.Id == 51), "thread 51 in the forum");
             Assert.Equal("Testtråd", thread.Title);
 
-            // The thread opens as the forum list's tap does.
-            await Ui.RunAsync(() => Shell.Current.GoToAsync($"{nameof(ForumThreadPage)}?id={thread.Id}&count={thread.PostCount}"));
+            // The thread opens from its row, made as the forum list makes it.
+            await Ui.Run(() =>
+            {
+                var row = forum.FindByName<CollectionView>("Forum").ItemTemplate.CreateContent() as View;
+                row.BindingContext = thread;
+                var tapped = Ui.Tree(row).OfType<StackLayout>().Single(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.CommandParameter == thread));
+                ((TapGestureRecognizer)tapped.GestureRecognizers[0]).SendTapped(tapped);
+            });
             var page = (ForumThreadPage)await phone.WaitForPage(p => p is ForumThreadPage, Ui.Timeout);
             await Ui.Run(() =>
             {
@@ -59,6 +66,28 @@ namespace dalmedor.Tests
                 store.Remove("forumPosts", Mine);
                 store.Remove("threadReads", r => Store.Int(r, "UserId") == 21);
             }
+        }
+
+        [Fact]
+        public async Task ALinkInAPostBecomesATappableSpan()
+        {
+            api.LogIn("anna@test.se");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync($"{nameof(ForumThreadPage)}?id=51"));
+            var page = (ForumThreadPage)await phone.WaitForPage(p => p is ForumThreadPage, Ui.Timeout);
+
+            var post = await Ui.Until(() => ((ForumThreadViewModel)page.BindingContext).Posts.FirstOrDefault(p => p.Id == 62), "post 62 in the thread");
+
+            // The post's row as the thread's list makes it; the full stop after the link is not part of it.
+            var span = await Ui.Run(() =>
+            {
+                var row = page.FindByName<CollectionView>("Posts").ItemTemplate.CreateContent() as View;
+                row.BindingContext = post;
+                return Ui.Tree(row).OfType<Label>().Single(l => l.FormattedText != null).FormattedText.Spans.OfType<HyperlinkSpan>().Single();
+            });
+            Assert.Equal(("lopp.example/dalmedor", "https://lopp.example/dalmedor"), (span.Text, span.Url));
+            Assert.Single(span.GestureRecognizers.OfType<TapGestureRecognizer>());
         }
     }
 }

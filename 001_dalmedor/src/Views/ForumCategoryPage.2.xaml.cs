@@ -2,18 +2,15 @@ using dalmedor.Models;
 using dalmedor.Models.Forum;
 using dalmedor.Services;
 using dalmedor.Services;
-using login3.Services;
 using Syncfusion.SfChart.XForms;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using static Xamarin.Essentials.Permissions;
 
 namespace dalmedor.Views
 {
-    [QueryProperty("_categoryId", "id")]
     public partial class ForumCategoryPage : ContentPage
     {
        
@@ -99,24 +96,6 @@ namespace dalmedor.Views
             catch (Exception)
             {
             }
-        }
-
-        // Visa bekräftelsen och dölj den efter minst minSeconds sekunder
-        public void ShowConfirmation(string icon, Color iconColor, string text, double minSeconds)
-        {
-            // Visa bekräftelsen i tråden för gränssnittet
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                ConfirmationIcon.Text = icon;
-                ConfirmationIcon.TextColor = iconColor;
-                ConfirmationText.Text = text;
-                // An empty text hides the label so only the icon shows.
-                ConfirmationText.IsVisible = !String.IsNullOrEmpty(text);
-                ConfirmOverlay.IsVisible = true;
-            });
-
-            // Schemalägg dolning av bekräftelsen
-            this.DoWhenDelayed(minSeconds, "ShowConfirmation", () => { ConfirmOverlay.IsVisible = false; return false; });
         }
 
 

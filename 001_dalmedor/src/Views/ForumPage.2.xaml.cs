@@ -11,29 +11,6 @@ namespace dalmedor.Views
 {
     public partial class ForumPage                            : ContentPage
     {
-        #region UPLOAD NEW CONFIRMATION MESSAGE 
-
-        /// <summary>
-        /// Returns at once; the overlay hides itself after the given seconds on a one-shot timer,
-        /// so the caller is not delayed by the display time.
-        /// </summary>
-        public async void ShowConfirmation(string icon, Color iconColor, string text, double seconds = 2d)
-        {
-            ConfirmationIcon.Text           = icon;
-            ConfirmationIcon.TextColor      = iconColor;
-            ConfirmationText.Text           = text;
-            // An empty or null text hides the label so only the icon is shown.
-            ConfirmationText.IsVisible      = !string.IsNullOrEmpty(text);
-            ConfirmOverlay.IsVisible        = true;
-
-            Device.StartTimer(TimeSpan.FromSeconds(seconds), () => {
-                ConfirmOverlay.IsVisible    = false;
-                // Returning false stops the timer after its first tick, so the overlay is hidden
-                // once rather than repeatedly.
-                return false;
-            });
-        }
-        #endregion
         #region BUTTON "NYTT INLÄGG" - "SPARA" - SAVE NEW FORUM THREAD
 
         private async void CreateNewForumThread(object sender, EventArgs e)
@@ -117,7 +94,7 @@ namespace dalmedor.Views
 
         #endregion
         #region SELECT "NYTT INLÄGG" CHANGE / DELETE
-        private async                           void ChangePhoto()
+        private async                           void ChangePhoto(object sender, EventArgs e)
         {
             try {
                 // The picker and the photo loading are dispatched to the main thread; exceptions

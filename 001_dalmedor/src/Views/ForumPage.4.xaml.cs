@@ -90,6 +90,7 @@ namespace dalmedor.Views {
 
             internal sealed partial class ct {
                 internal ForumPage root;
+                internal object LoadDataTemplate() => root.LoadThreadTemplate();
             }
         }
     }

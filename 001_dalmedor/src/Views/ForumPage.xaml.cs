@@ -54,6 +54,7 @@ namespace dalmedor.Views
 			forumSettings = CacheService.GetForumSettings();
 
 			InitializeComponent();
+			Categories.ItemTemplate = new DataTemplate(new cs { root = this }.LoadDataTemplate);
 
 			// Pos is the selected tab: 0 is latest threads, 1 is my threads, 2 is categories. The
 			// slider moves 100 units per tab, so Pos 2 puts it at 200.
@@ -228,73 +229,11 @@ namespace dalmedor.Views
 			// editor is closed right after the timer is scheduled, without waiting for the send.
 			Device.StartTimer(TimeSpan.FromMilliseconds(25), () =>
 				{
-					CommentSend();
+					CreateNewForumThread(sender, e);
 					return false;
 				});
 
 			CommentCloseClicked(sender, e);
-		}
-
-		private async void CommentSend()
-		{
-			var post = new ForumPost
-			{
-				CreatedAt = DateTime.UtcNow,
-				CreatorUserId = DalmedorUserId,
-				ForumThreadId = 0,
-				MessageText = CommentInput.Text.Trim()
-			};
-
-			var thread = new ForumThread
-			{
-				SiteId = 1,
-				CategoryId = ((ForumCategory)Category.SelectedItem).Id,
-				Title = ThreadTitle.Text,
-				CreatorUserId = DalmedorUserId,
-				RaceId = Race?.SelectedItem == null ? 0 : ((dalmedor.Models.Race)Race.SelectedItem).Id
-			};
-
-			var savedThread = await ApiService.PostNewForumThread(new ForumThreadWrapper { Thread = thread, Post = post });
-
-			// An id of 0 on either the thread or the first post counts as a failed save; nothing
-			// is cleared, so the user can retry with the input intact.
-			if (savedThread.Thread.Id == 0 || savedThread.Post.Id == 0)
-			{
-				SpinnerText.Text = "";
-				SpinnerOverlay.IsVisible = false;
-				await Application.Current.MainPage.DisplayAlert("Kunde inte spara forumtråden", null, "OK");
-				return;
-			}
-
-			// Stays true when no photo is attached, so a text-only thread gets the confirmation.
-			bool imageSaved = true;
-			if (Photo != null)
-			{
-				imageSaved = await ApiService.PostForumPostImageAsync(DalmedorUserId, savedThread.Thread.Id, savedThread.Post.Id, Photo);
-			}
-
-			Category.SelectedIndex = -1;
-			Race.SelectedIndex = -1;
-			CommentInput.Text = string.Empty;
-			ThreadTitle.Text = string.Empty;
-			CommentImageContainer.IsVisible = false;
-			CommentImageDelete.IsVisible = false;
-			Photo = null;
-			SpinnerText.Text = "";
-			SpinnerOverlay.IsVisible = false;
-
-			if (imageSaved)
-			{
-				ShowConfirmation("\uF058", Color.Green, "Forumtråden har sparats", 2);
-			}
-			else
-			{
-				await Application.Current.MainPage.DisplayAlert(null, "Forumtråden har sparats men bilden kunde inte sparas", "OK");
-			}
-
-			// Navigation runs only after the form is cleared and the result reported, so going
-			// back from the thread shows an empty form.
-			await Shell.Current.GoToAsync(string.Format("{0}?id={1}", nameof(ForumThreadPage), savedThread.Thread.Id));
 		}
 
 		async void CommentCloseClicked(object sender, EventArgs e)

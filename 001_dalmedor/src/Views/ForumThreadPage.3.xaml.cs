@@ -127,7 +127,7 @@ namespace dalmedor.Views
                 };
                 // The reply note shows only when InReplyToForumPostId converts to true, so a post
                 // with no parent id hides it.
-                replyInfo.SetBinding(VisualElement.IsVisibleProperty, new Binding("InReplyToForumPostId", converter: new IntToBoolConverter()));
+                replyInfo.SetBinding(VisualElement.IsVisibleProperty, new Binding("InReplyToForumPostId", converter: new Converters.IntToBoolConverter()));
                 var replyTap = new TapGestureRecognizer();
                 replyTap.Tapped += root.OnScrollToPostClicked;
                 // Passes the whole post, not just its id, so the handler can find the parent post
