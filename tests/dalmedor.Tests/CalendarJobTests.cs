@@ -89,14 +89,14 @@ namespace dalmedor.Tests
             var workout = week.WeekWorkouts.Single(w => w.WorkoutId == workoutId);
             Assert.Equal(("Veckans runda", 8000f), (workout.Name, workout.Distance));
             // Other tests may have saved workouts this week too: the totals sum all of them.
-            Assert.Equal(("Totalt", week.WeekWorkouts.Count, week.WeekWorkouts.Sum(w => w.Distance)), (week.Totals[0].Name, week.Totals[0].Count, week.Totals[0].Distance));
+            Assert.Equal(("Totalt", week.WeekWorkouts.Count, week.WeekWorkouts.Sum(w => w.Distance)), (week.Totals[0].SportName, week.Totals[0].Count, week.Totals[0].Distance));
 
             // The row as the week list makes it from its template; its delete item is swiped and tapped.
             await Ui.Run(() =>
             {
-                var row = (SwipeView)((DataTemplate)page.Resources["workoutTemplate"]).CreateContent();
+                var row = (Grid)page.FindByName<CollectionView>("WeekCalendar").ItemTemplate.CreateContent();
                 row.BindingContext = workout;
-                ((SwipeItemView)row.RightItems[1]).OnInvoked();
+                ((SwipeItemView)((SwipeView)row.Children[0]).RightItems[0]).OnInvoked();
             });
             (await Ui.Dialog("Vill du verkligen radera passet?")).Answer("Ja, radera");
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace dalmedor.ViewModels
 {
@@ -120,29 +121,31 @@ namespace dalmedor.ViewModels
         private static List<CalendarTotal> GetTotals(List<WorkoutLight> workouts)
         {
             var done = workouts.FindAll(w => w.DateTime <= DateTime.Now && w.PlannedStatus <= 99);
-            var totals = new List<CalendarTotal>
-            {
-                new CalendarTotal
-                {
-                    Name = "Totalt",
-                    Count = done.Count,
-                    Distance = done.Sum(w => w.Distance),
-                    Duration = done.Sum(w => w.Duration)
-                }
-            };
+            var totals = new List<CalendarTotal> { GetTotal("Totalt", done) };
             foreach (var sport in done.GroupBy(w => w.SportId))
             {
-                var first = sport.First();
-                totals.Add(new CalendarTotal
-                {
-                    Name = first.SportName,
-                    Color = first.SportColor,
-                    Count = sport.Count(),
-                    Distance = sport.Sum(w => w.Distance),
-                    Duration = sport.Sum(w => w.Duration)
-                });
+                var total = GetTotal(sport.First().SportName, sport.ToList());
+                total.SportId = sport.Key;
+                total.Color = Color.FromHex(sport.First().SportColor ?? "#fff");
+                totals.Add(total);
             }
             return totals;
+        }
+
+        /// <summary>
+        /// The heart rate is the mean of the workouts that have one.
+        /// </summary>
+        private static CalendarTotal GetTotal(string name, List<WorkoutLight> workouts)
+        {
+            var withHeartrate = workouts.FindAll(w => w.HeartrateMean > 0);
+            return new CalendarTotal
+            {
+                SportName = name,
+                Count = workouts.Count,
+                Distance = workouts.Sum(w => w.Distance),
+                Duration = workouts.Sum(w => w.Duration),
+                Heartrate = withHeartrate.Count == 0 ? 0 : (int)withHeartrate.Average(w => w.HeartrateMean)
+            };
         }
     }
 
@@ -155,20 +158,24 @@ namespace dalmedor.ViewModels
         public bool IsCurrentMonth { get; set; }
         public bool IsToday { get; set; }
         public List<WorkoutLight> Workouts { get; set; }
-        public double Opacity => IsCurrentMonth ? 1.0 : 0.4;
+        public Color BackgroundColor => IsToday ? Color.FromHex("#ACDCAF") : Color.White;
+        public Color DateColor => IsCurrentMonth ? Color.FromHex("#333") : Color.FromHex("#BBB");
     }
 
     /// <summary>
-    /// Sums of one sport (or all) for the totals panel. Distance in metres, duration in seconds.
+    /// Sums of one sport (or all: SportId -1, speed in km/h) for the totals panel. Distance in
+    /// metres, duration in seconds.
     /// </summary>
     public class CalendarTotal
     {
-        public string Name { get; set; }
-        public string Color { get; set; }
+        public string SportName { get; set; }
+        public int SportId { get; set; } = -1;
+        public Color Color { get; set; } = Color.White;
         public int Count { get; set; }
         public float Distance { get; set; }
         public float Duration { get; set; }
-        public string DistanceText => Distance == 0 ? "" : string.Format("{0:N1} km", Distance / 1000f);
-        public string DurationText => TimeUtils.SecondsToTimeString(Duration);
+        public int Heartrate { get; set; }
+        public string DistanceString => Distance == 0 ? "" : string.Format("{0:N1} km", Distance / 1000f);
+        public string Speed => TimeUtils.DisplaySpeed(Distance, Duration, SportId);
     }
 }

@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(DalmedorUserId), "dalmedorUserId")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarPage : ContentPage
     {
         /// <summary>
@@ -33,7 +31,7 @@ namespace dalmedor.Views
                 // The frame carries the row shading: the sport's Color is passed through the
                 // "fadedColor" resource converter before being used as the background.
                 frame.SetBinding(BackgroundColorProperty, new Binding(path: "Color",
-                    converter: Application.Current.Resources["fadedColor"] as IValueConverter));
+                    converter: Resources["fadedColor"] as IValueConverter));
                 // A single fixed 36-unit row, so every sport row has the same height whatever the
                 // label text.
                 mainGrid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("36") });
@@ -71,7 +69,7 @@ namespace dalmedor.Views
 
                 Label durationLabel = new Label { Style = Application.Current.Resources["WeekSum"] as Style };
                 Grid.SetColumn(durationLabel, 3);
-                durationLabel.SetBinding(Label.TextProperty, new Binding("Duration", converter: Application.Current.Resources["secondsToTimeString"] as IValueConverter));
+                durationLabel.SetBinding(Label.TextProperty, new Binding("Duration", converter: Resources["secondsToTimeString"] as IValueConverter));
                 durationLabel.SetBinding(IsVisibleProperty, new Binding("Duration"));
 
                 Label speedLabel = new Label { Style = Application.Current.Resources["WeekSum"] as Style };

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using dalmedor.Helpers;
 using dalmedor.Services;
 using dalmedor.Models;
+using dalmedor.Converters;
 using Xamarin.Essentials;
 
 namespace dalmedor.Views
@@ -137,6 +138,307 @@ namespace dalmedor.Views
         {
             ConfirmOverlay.IsVisible = false;
             return false;
+        }
+
+        private sealed partial class WorkoutTemplate
+        {
+            internal CalendarPage root;
+            private static readonly Color SwipeBackground = Color.FromRgb(243, 243, 243);
+
+            /// <summary>
+            /// Builds one calendar row. The swipe view and the 45-unit spacer are bound to
+            /// WorkoutId through opposite converters, so an entry with WorkoutId 0 shows as empty
+            /// space rather than a workout.
+            /// </summary>
+            internal object LoadDataTemplate()
+            {
+                SwipeView swipeView = new SwipeView();
+                swipeView.SetBinding(VisualElement.IsVisibleProperty, new Binding("WorkoutId", converter: new IntToBoolConverter()));
+
+                SwipeItems leftItems = new SwipeItems();
+                // Left swipe shows like and comment. Right swipe shows delete and edit. Each
+                // handler receives the row's WorkoutId as CommandParameter.
+                leftItems.Add(CreateSwipeItem("SwipeLike", root.ToggleLike, new Thickness(0), Color.Green, new Thickness(9, 7, 9, 0), "\uF164", 26, -2));
+                leftItems.Add(CreateSwipeItem("SwipeComment", root.CommentWorkout, new Thickness(0, 0, 10, 0), Color.YellowGreen, new Thickness(0, 7, 0, 0), "\uF4AD", 28, 0));
+                swipeView.LeftItems = leftItems;
+
+                SwipeItems rightItems = new SwipeItems();
+                rightItems.Add(CreateSwipeItem("SwipeDelete", root.Delete, new Thickness(0), Color.Red, new Thickness(9, 7, 9, 0), "\uF2ED", 26, 0));
+                rightItems.Add(CreateSwipeItem("SwipeEdit", root.EditWorkout, new Thickness(10, 0, 0, 0), Color.Orange, new Thickness(0, 7, 0, 0), "\uF304", 24, 0));
+                swipeView.RightItems = rightItems;
+
+                // Three columns: a 4-wide marker strip, a 40-wide date column and the remaining
+                // width for content. The fourth row, 5 high, holds the bottom border.
+                Grid grid = new Grid
+                {
+                    Padding = new Thickness(2, 5, 2, 0),
+                    RowSpacing = 0,
+                    ColumnSpacing = 0,
+                    RowDefinitions =
+                    {
+                        new RowDefinition { Height = 22 },
+                        new RowDefinition { Height = 22 },
+                        new RowDefinition { Height = GridLength.Auto },
+                        new RowDefinition { Height = 5 }
+                    },
+                    ColumnDefinitions =
+                    {
+                        new ColumnDefinition { Width = 4 },
+                        new ColumnDefinition { Width = 40 },
+                        new ColumnDefinition { Width = GridLength.Star }
+                    }
+                };
+                grid.SetBinding(VisualElement.OpacityProperty, "Opacity");
+
+                TapGestureRecognizer tap = new TapGestureRecognizer();
+                tap.Tapped += root.DisplayWorkout;
+                // The tap handler reads the WorkoutId from CommandParameter to know which workout
+                // to open.
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "WorkoutId");
+                grid.GestureRecognizers.Add(tap);
+
+                // The negative margin extends the marker into the grid padding, so it reaches the
+                // top edge of the row.
+                BoxView multiMarker = new BoxView
+                {
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    BackgroundColor = Color.FromHex("#FFF501"),
+                    Margin = new Thickness(-2, -8, 0, 0)
+                };
+                Grid.SetRowSpan(multiMarker, 4);
+                multiMarker.SetBinding(VisualElement.IsVisibleProperty, "IsMulti");
+                grid.Children.Add(multiMarker);
+
+                StackLayout dateStack = new StackLayout
+                {
+                    Spacing = 2,
+                    Margin = new Thickness(-4, -1, 2, 2)
+                };
+                Grid.SetColumn(dateStack, 1);
+                Grid.SetRowSpan(dateStack, 3);
+                dateStack.Children.Add(CreateDateLabel("{0:ddd}", 14));
+                dateStack.Children.Add(CreateDateLabel("{0:%d}", 22));
+                Label timeLabel = CreateDateLabel("{0:HH:mm}", 11);
+                timeLabel.SetBinding(VisualElement.IsVisibleProperty, "IsTimeOfDayVisible");
+                dateStack.Children.Add(timeLabel);
+                grid.Children.Add(dateStack);
+
+                StackLayout titleStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 5,
+                    Margin = new Thickness(0, 0, 0, 3)
+                };
+                Grid.SetColumn(titleStack, 2);
+                titleStack.Children.Add(CreateIconLabel("\uF783", "IsPlanned"));
+                titleStack.Children.Add(CreateIconLabel("\uF5A2", "IsRaceVisible"));
+                titleStack.Children.Add(CreateIconLabel("\uF736", "IsPlannedRace"));
+                titleStack.Children.Add(CreateIconLabel("\uF274", "WasPlannedOk"));
+                titleStack.Children.Add(CreateIconLabel("\uF273", "WasPlannedMiss"));
+                Label nameLabel = new Label
+                {
+                    FontFamily = "Bold",
+                    FontSize = 14,
+                    LineHeight = 0.85,
+                    MaxLines = 1,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    VerticalTextAlignment = TextAlignment.Start,
+                    HorizontalOptions = LayoutOptions.FillAndExpand
+                };
+                nameLabel.SetBinding(Label.TextProperty, new Binding("DisplayName", converter: FindConverter("htmlToUnicode")));
+                titleStack.Children.Add(nameLabel);
+                grid.Children.Add(titleStack);
+
+                StackLayout statsStack = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 10
+                };
+                Grid.SetRow(statsStack, 1);
+                Grid.SetColumn(statsStack, 2);
+
+                Label sportLabel = new Label
+                {
+                    FontFamily = "Icons",
+                    FontSize = 16,
+                    TextColor = Color.White,
+                    WidthRequest = 24,
+                    HeightRequest = 22,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    TranslationY = -3
+                };
+                sportLabel.SetBinding(Label.TextProperty, new Binding("SportId", converter: FindConverter("sportIconFromId")));
+                sportLabel.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SportId", converter: FindConverter("colorFromDalmedorId")));
+                statsStack.Children.Add(sportLabel);
+
+                statsStack.Children.Add(CreateValueLabel(new Binding("DisplayDistance"), "Distance"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("Duration", converter: FindConverter("secondsToTimeString")), "Duration"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("DisplaySpeed"), "Distance"));
+                statsStack.Children.Add(CreateValueLabel(new Binding("HeartrateMean", stringFormat: "{0:N0} bpm"), "HeartrateMean"));
+
+                Label borgLabel = new Label
+                {
+                    FontFamily = "Black",
+                    FontSize = 11,
+                    TextColor = Color.Black,
+                    LineHeight = 0.9,
+                    Margin = new Thickness(2, -2, 6, 6),
+                    HorizontalOptions = LayoutOptions.EndAndExpand,
+                    WidthRequest = 16,
+                    HeightRequest = 16,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    Clip = new Xamarin.Forms.Shapes.EllipseGeometry
+                    {
+                        Center = new Point(8, 8),
+                        RadiusX = 8,
+                        RadiusY = 8
+                    }
+                };
+                borgLabel.SetBinding(Label.TextProperty, "Borg");
+                borgLabel.SetBinding(VisualElement.BackgroundColorProperty, new Binding("Borg", converter: FindConverter("colorFromBorgValue")));
+                borgLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("Borg", converter: FindConverter("intToBool")));
+                statsStack.Children.Add(borgLabel);
+                grid.Children.Add(statsStack);
+
+                Label noteLabel = new Label
+                {
+                    FontFamily = "Light",
+                    FontSize = 12,
+                    MaxLines = 2,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    Margin = new Thickness(0, 0, 10, 3)
+                };
+                Grid.SetRow(noteLabel, 2);
+                Grid.SetColumn(noteLabel, 2);
+                noteLabel.SetBinding(Label.TextProperty, new Binding("NotePublic", converter: FindConverter("htmlToUnicode")));
+                grid.Children.Add(noteLabel);
+
+                // The -120 horizontal margin stretches the line past the grid padding and columns,
+                // so it spans the whole row.
+                BoxView border = new BoxView
+                {
+                    HeightRequest = 1,
+                    Margin = new Thickness(-120, 0),
+                    VerticalOptions = LayoutOptions.End,
+                    HorizontalOptions = LayoutOptions.FillAndExpand
+                };
+                Grid.SetRow(border, 3);
+                Grid.SetColumnSpan(border, 3);
+                border.SetDynamicResource(VisualElement.BackgroundColorProperty, "Border");
+                grid.Children.Add(border);
+
+                swipeView.Content = new ContentView
+                {
+                    BackgroundColor = Color.White,
+                    Content = grid
+                };
+
+                BoxView spacer = new BoxView
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 45
+                };
+                spacer.SetBinding(VisualElement.IsVisibleProperty, new Binding("WorkoutId", converter: new ZeroToBoolConverter()));
+
+                Grid cell = new Grid();
+                cell.Children.Add(swipeView);
+                cell.Children.Add(spacer);
+                return cell;
+            }
+
+            /// <summary>
+            /// Looks in page resources first, then in application resources. The application
+            /// indexer throws KeyNotFoundException when the key is absent from both.
+            /// </summary>
+            private IValueConverter FindConverter(string key)
+            {
+                if (root.Resources.TryGetValue(key, out object value))
+                {
+                    return value as IValueConverter;
+                }
+                return Application.Current.Resources[key] as IValueConverter;
+            }
+
+            /// <summary>
+            /// A 50 by 50 frame with CornerRadius 25 draws a circular button. StyleId carries the
+            /// item name given by the caller.
+            /// </summary>
+            private static SwipeItemView CreateSwipeItem(string name, EventHandler<EventArgs> invoked, Thickness padding, Color frameColor, Thickness frameMargin, string icon, double iconSize, double iconTranslationY)
+            {
+                Label iconLabel = new Label
+                {
+                    Text = icon,
+                    TextColor = Color.White,
+                    FontFamily = "Icons",
+                    FontSize = iconSize,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    TranslationY = iconTranslationY
+                };
+
+                SwipeItemView item = new SwipeItemView
+                {
+                    StyleId = name,
+                    BackgroundColor = SwipeBackground,
+                    Padding = padding,
+                    Content = new Frame
+                    {
+                        WidthRequest = 50,
+                        HeightRequest = 50,
+                        MinimumHeightRequest = 50,
+                        BackgroundColor = frameColor,
+                        Padding = new Thickness(0),
+                        Margin = frameMargin,
+                        VerticalOptions = LayoutOptions.Start,
+                        CornerRadius = 25,
+                        IsClippedToBounds = true,
+                        HasShadow = false,
+                        Content = iconLabel
+                    }
+                };
+                item.Invoked += invoked;
+                item.SetBinding(SwipeItemView.CommandParameterProperty, "WorkoutId");
+                return item;
+            }
+
+            private static Label CreateDateLabel(string format, double fontSize)
+            {
+                Label label = new Label
+                {
+                    FontFamily = "AleoLight",
+                    FontSize = fontSize,
+                    HorizontalTextAlignment = TextAlignment.Center
+                };
+                label.SetBinding(Label.TextProperty, new Binding("DateTime", stringFormat: format));
+                return label;
+            }
+
+            private static Label CreateIconLabel(string icon, string visiblePath)
+            {
+                Label label = new Label
+                {
+                    Text = icon,
+                    FontFamily = "Icons"
+                };
+                label.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
+                return label;
+            }
+
+            private static Label CreateValueLabel(Binding textBinding, string visiblePath)
+            {
+                Label label = new Label
+                {
+                    FontFamily = "Regular",
+                    FontSize = 12
+                };
+                label.SetBinding(Label.TextProperty, textBinding);
+                label.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
+                return label;
+            }
         }
     }
 }

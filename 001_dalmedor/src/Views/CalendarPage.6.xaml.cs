@@ -1,4 +1,5 @@
 using System;
+using dalmedor.Converters;
 using dalmedor.ViewModels;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.CommunityToolkit.Extensions;
@@ -105,7 +106,7 @@ namespace dalmedor.Views
             collectionView.VerticalOptions = LayoutOptions.Fill;
             collectionView.Margin = new Thickness(2, 1);
             collectionView.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 1, };
-            collectionView.ItemTemplate = new DataTemplate(LoadWorkoutTemplate);
+            collectionView.ItemTemplate = new DataTemplate(new WorkoutTemplate { root = this }.LoadDataTemplate);
             calendarDayGrid.Children.Add(collectionView);
 
             // The frame shares row 1 with the collection view and is added after it, so it draws

@@ -9,7 +9,6 @@ using dalmedor.Utils;
 using dalmedor.Models.Training;
 using Dalmedor.Services;
 using System.Diagnostics;
-using BoolToObjectConverter = Xamarin.CommunityToolkit.Converters.BoolToObjectConverter;
 
 namespace dalmedor.Views
 {
@@ -78,17 +77,6 @@ namespace dalmedor.Views
             }
         }
 
-        object FindStaticResource(string key)
-        {
-            // A key defined on this page wins over one of the same name in the application
-            // resources.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            // If the application resources lack the key, this indexer throws instead of returning
-            // null.
-            return Application.Current.Resources[key];
-        }
-
         DataTemplate CreateSportColorBarTemplate()
         {
             return new DataTemplate(() =>
@@ -102,47 +90,6 @@ namespace dalmedor.Views
                 colorBar.SetBinding(VisualElement.BackgroundColorProperty,
                     new Binding(".", converter: (IValueConverter)FindStaticResource("colorFromDalmedorId")));
                 return colorBar;
-            });
-        }
-
-        DataTemplate CreateTodaysTrainingTemplate()
-        {
-            return new DataTemplate(() =>
-            {
-                var container = new ContentView
-                {
-                    Margin = new Thickness(0)
-                };
-
-                var stack = new StackLayout
-                {
-                    Spacing = 0
-                };
-                stack.SetBinding(VisualElement.BackgroundColorProperty,
-                    new Binding("IsToday", converter: new BoolToObjectConverter { TrueObject = "#fcfcff", FalseObject = "#f0f0f0" }));
-
-                var heading = new Label();
-                heading.SetBinding(Label.TextProperty, "TodaysTrainingHeadingText");
-                heading.Style = (Style)FindStaticResource("ProgramHeading");
-                heading.TextColor = Color.White;
-                heading.SetBinding(VisualElement.BackgroundColorProperty,
-                    new Binding("IsToday", converter: new BoolToObjectConverter { TrueObject = "#666", FalseObject = "#999" }));
-                heading.Padding = new Thickness(0, 3, 0, 5);
-                // Negative margins let the heading overlap the stack edges by one unit on the
-                // sides and top.
-                heading.Margin = new Thickness(-1, -1, -1, 2);
-                stack.Children.Add(heading);
-
-                var subEntities = new CollectionView();
-                subEntities.SetBinding(ItemsView.ItemsSourceProperty, "SubEntities");
-                // The list height comes from the item, so each card sizes to its own sub-entries.
-                subEntities.SetBinding(VisualElement.HeightRequestProperty, "TodaysTrainingHeight");
-                subEntities.Margin = new Thickness(0, 5);
-                subEntities.ItemTemplate = CreateSubEntityTemplate();
-                stack.Children.Add(subEntities);
-
-                container.Content = stack;
-                return container;
             });
         }
     }

@@ -1,27 +1,24 @@
 namespace dalmedor.Views
 {
     using dalmedor.Models;
-    using dalmedor.Services.Variables;
-    using dalmedor.Services.Weeks;
+    using Week = dalmedor.Models.TrainingPlans.PersonalTrainingPlanEntity;
+    using BoolToObjectConverter = Xamarin.CommunityToolkit.Converters.BoolToObjectConverter;
     using dalmedor.ViewModels;
     using Xamarin.CommunityToolkit.UI.Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty("DalmedorUserId", "dalmedorUserId")]
     public partial class CalendarPage : ContentPage
     {
-        public CalendarPage()
+        DataTemplate CreateSubEntityTemplate()
         {
             // InitializeComponent must run first: it loads the page resources that the template
             // looks up by key ("metersToKm", "secondsToTimeString", "intToBool",
             // "InputBorderColor").
-            InitializeComponent();
-
             // The template builds a fresh control tree for every row it realises; each row is a
             // stack of the separator line above the content grid.
-            this.weeksList.ItemTemplate  = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 Grid grid = new Grid
                 {
@@ -51,7 +48,7 @@ namespace dalmedor.Views
                 gesture.Tapped += this.TrainingPlanDetailsClicked;
                 // The tap passes only the id as its command parameter, whereas the menu button
                 // passes the whole item, so the two handlers receive different argument types.
-                gesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(nameof(TrainingPlan.TrainingPlanEntityId)));
+                gesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(nameof(Week.TrainingPlanEntityId)));
 
                 stackLayoutMain.GestureRecognizers.Add(gesture);
 
@@ -152,7 +149,7 @@ namespace dalmedor.Views
                 buttontrainingPlanMenu.Clicked += this.TrainingPlanMenuClicked;
                 // An empty Binding binds to the row's own binding context, giving the menu handler
                 // the full item.
-                buttontrainingPlanMenu.SetBinding(Button.CommandParameterProperty, new Binding());
+                buttontrainingPlanMenu.SetBinding(Button.CommandParameterProperty, new Binding("."));
                 grid.Children.Add(buttontrainingPlanMenu);
 
                 // Define the badge layout 
@@ -200,6 +197,58 @@ namespace dalmedor.Views
                 parentStackLayout.Children.Add(grid);
 
                 return parentStackLayout;
+            });
+        }
+
+        object FindStaticResource(string key)
+        {
+            // A key defined on this page wins over one of the same name in the application
+            // resources.
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            // If the application resources lack the key, this indexer throws instead of returning
+            // null.
+            return Application.Current.Resources[key];
+        }
+
+        DataTemplate CreateTodaysTrainingTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var container = new ContentView
+                {
+                    Margin = new Thickness(0)
+                };
+
+                var stack = new StackLayout
+                {
+                    Spacing = 0
+                };
+                stack.SetBinding(VisualElement.BackgroundColorProperty,
+                    new Binding("IsToday", converter: new BoolToObjectConverter { TrueObject = "#fcfcff", FalseObject = "#f0f0f0" }));
+
+                var heading = new Label();
+                heading.SetBinding(Label.TextProperty, "TodaysTrainingHeadingText");
+                heading.Style = (Style)FindStaticResource("ProgramHeading");
+                heading.TextColor = Color.White;
+                heading.SetBinding(VisualElement.BackgroundColorProperty,
+                    new Binding("IsToday", converter: new BoolToObjectConverter { TrueObject = "#666", FalseObject = "#999" }));
+                heading.Padding = new Thickness(0, 3, 0, 5);
+                // Negative margins let the heading overlap the stack edges by one unit on the
+                // sides and top.
+                heading.Margin = new Thickness(-1, -1, -1, 2);
+                stack.Children.Add(heading);
+
+                var subEntities = new CollectionView();
+                subEntities.SetBinding(ItemsView.ItemsSourceProperty, "SubEntities");
+                // The list height comes from the item, so each card sizes to its own sub-entries.
+                subEntities.SetBinding(VisualElement.HeightRequestProperty, "TodaysTrainingHeight");
+                subEntities.Margin = new Thickness(0, 5);
+                subEntities.ItemTemplate = CreateSubEntityTemplate();
+                stack.Children.Add(subEntities);
+
+                container.Content = stack;
+                return container;
             });
         }
     }

@@ -45,6 +45,10 @@ namespace dalmedor.Views
           // loaded view model as soon as the controls exist.
           this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, 0);
           InitializeComponent();
+          WeekCalendar.ItemTemplate = DayCalendar.ItemTemplate = new DataTemplate(new WorkoutTemplate { root = this }.LoadDataTemplate);
+          MonthCalendar.ItemTemplate = new DataTemplate(LoadCalendarDayTemplate);
+          PlanCalendar.ItemTemplate = CreateTodaysTrainingTemplate();
+          BindableLayout.SetItemTemplate(TotalsList, LoadDataTemplate());
           if (VersionTracking.IsFirstLaunchEver) ShowSwipeHint();
 
           NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);

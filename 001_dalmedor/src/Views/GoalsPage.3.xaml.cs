@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [QueryProperty("Pos","pos")]
     public partial class GoalsPage : ContentPage
     {
-        public GoalsPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateGoalItemTemplate()
         {
             // The template builds a new view tree for each item it realizes.

@@ -39,6 +39,7 @@ namespace dalmedor.Views
                 BindingContext = new GoalsViewModel();
             }
             InitializeComponent();
+            GoalsList.ItemTemplate = CreateGoalItemTemplate();
         }
 
         /// <summary>

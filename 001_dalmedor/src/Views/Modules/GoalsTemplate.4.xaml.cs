@@ -7,13 +7,8 @@ using dalmedor.Views;
 
 namespace dalmedor.Views.Modules
 {
-    [QueryProperty("Pos", "pos")]
     public partial class GoalsTemplate : ContentView
     {
-        public GoalsTemplate()
-        {
-        }
-
         /// <summary>
         /// Looks in this view's own resources first, then falls back to the application-wide
         /// dictionary; a key missing from both makes the indexer throw.

@@ -1,0 +1,20 @@
+using dalmedor.Models;
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace dalmedor.Converters
+{
+    public class ColorFromDalmedorId : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Sport.GetColorFromDalmedorId((int)value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return 0;
+        }
+    }
+}
