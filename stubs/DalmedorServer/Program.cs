@@ -3,7 +3,8 @@
 // loaded at start from a JSON data file: --data <path>, default data.json beside the binary.
 // The login code that the real server would mail is printed on the console (the mail service
 // stand-in). Calls that act for "me" take the person from the token given at login
-// (Authorization: Bearer <token>). Start: dotnet run --project stubs/DalmedorServer -- --urls http://127.0.0.1:5080
+// (Authorization: Bearer <token>). Uploaded images and a blank avatar are served under /Files, at
+// addresses on the request's own host. Start: dotnet run --project stubs/DalmedorServer -- --urls http://127.0.0.1:5080
 // Tests start it in-process with Program.Start(dataPath), which picks a free 127.0.0.1 port.
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -24,6 +25,9 @@ public static class Program
 {
     static readonly CultureInfo Sv = CultureInfo.GetCultureInfo("sv-SE");
 
+    /// <summary>The blank picture (a white 1×1 JPEG) served as the avatar of members without one.</summary>
+    static readonly byte[] Blank = Convert.FromBase64String("/9j/4AAQSkZJRgABAQAAAQABAAD/2wBDABALDA4MChAODQ4SERATGCgaGBYWGDEjJR0oOjM9PDkzODdASFxOQERXRTc4UG1RV19iZ2hnPk1xeXBkeFxlZ2P/2wBDARESEhgVGC8aGi9jQjhCY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2NjY2P/wAARCAABAAEDASIAAhEBAxEB/8QAFQABAQAAAAAAAAAAAAAAAAAAAAf/xAAUEAEAAAAAAAAAAAAAAAAAAAAA/8QAFAEBAAAAAAAAAAAAAAAAAAAAAP/EABQRAQAAAAAAAAAAAAAAAAAAAAD/2gAMAwEAAhEDEQA/AKAAD//Z");
+
     public static void Main(string[] args) => Start(args).App.WaitForShutdown();
 
     /// <summary>Starts the server in this process; the default url takes a free port on 127.0.0.1.</summary>
@@ -39,6 +43,11 @@ public static class Program
         var dataPath = builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json");
         var store = new Store(dataPath);
         var app = builder.Build();
+        app.Use(async (ctx, next) =>
+        {
+            Store.Host.Value = $"{ctx.Request.Scheme}://{ctx.Request.Host}";
+            await next(ctx);
+        });
         Map(app, store);
         app.Start();
         var url = app.Urls.First();
@@ -132,6 +141,12 @@ public static class Program
         }));
 
         app.MapGet("/api/organizations", () => Locked(() => Results.Json(Arr(db.All("organizations")))));
+
+        // ---- Pictures: uploaded images, and the blank avatar ------------------------------------
+        app.MapGet("/Files/images/{name}", (string name) => Locked(() =>
+            db.Files.TryGetValue(name, out var f) ? Results.File(f.Data, f.Type) : Results.NotFound()));
+
+        app.MapGet("/Files/avatar_100/{name}", (string name) => Results.File(Blank, "image/jpeg"));
 
         // ---- Feed, likes, comments, news, banners ---------------------------------------------
         app.MapGet("/api/feed", (HttpContext ctx, int userId, int pos, int count) => Locked(() =>
@@ -331,9 +346,8 @@ public static class Program
                     return Fail(403);
                 if (image == null)
                     return Fail(400, "Bilden saknas");
-                image["Id"] = db.NewId();
-                post["PostImageName"] = Str(image, "Name");
-                post["PostImage"] = image;
+                post["PostImageName"] = image.Value.Name;
+                post["PostImage"] = Image(db, image.Value);
                 return Results.Json(true);
             });
         });
@@ -424,10 +438,9 @@ public static class Program
                     return Fail(403);
                 if (image == null)
                     return Fail(400, "Bilden saknas");
-                image["Id"] = db.NewId();
                 if (w["Images"] is not JsonArray images)
                     w["Images"] = images = new JsonArray();
-                images.Add(image);
+                images.Add(Image(db, image.Value));
                 return Results.Json(true);
             });
         });
@@ -623,6 +636,18 @@ public static class Program
 
         app.MapPost("/api/results", (HttpContext ctx, JsonObject body) => Locked(() =>
         {
+            // A test run (registration -1, TrackingPage) is in no race: kept as the runner's, not ranked.
+            if (Int(body, "RegistrationId") == -1)
+            {
+                var me = Me(ctx, db);
+                if (me == null)
+                    return Fail(403);
+                var run = Copy(body)!;
+                run["PersonId"] = Int(me, "Id");
+                run["RaceId"] = 0;
+                run["CreatedAt"] = Iso(DateTime.Now);
+                return Results.Json(Copy(db.Add("results", run)));
+            }
             var reg = db.Find("registrations", Int(body, "RegistrationId"));
             if (reg == null)
                 return Results.NotFound();
@@ -780,11 +805,13 @@ public static class Program
     /// <summary>Sets a workout from a WorkoutWrapper; its GPS laps become a stored track.</summary>
     static void Fill(Store db, JsonObject w, JsonObject ww)
     {
-        foreach (var key in new[] { "Name", "DateTime", "Sport", "SportVersion", "WorkoutType", "NotePublic", "NotePrivate", "Distance", "Duration",
+        foreach (var key in new[] { "Name", "DateTime", "SportVersion", "WorkoutType", "NotePublic", "NotePrivate", "Distance", "Duration",
                      "HeartrateMean", "HeartrateMax", "CadenceMean", "EffectMean", "ElevationGain", "RouteId", "RaceId", "Source", "Device" })
             w[key] = ww[key]?.DeepClone();
         w["Borg"] = Int(ww, "BorgValue");
-        w["Equipments"] = ww["Equipment"]?.DeepClone() ?? new JsonArray();
+        // Sport and equipment as the server has them by Id (the app's copies carry its view members).
+        w["Sport"] = Copy(db.Find("sports", Int(ww["Sport"], "Id"))) ?? ww["Sport"]?.DeepClone();
+        w["Equipments"] = Arr((ww["Equipment"] as JsonArray ?? new JsonArray()).Select(e => db.Find("equipment", Int(e, "Id"))).Where(e => e != null));
         w["Friends"] = Arr((ww["Friends"] as JsonArray ?? new JsonArray()).Select(f => db.User((int)Num(f))).Where(u => u != null));
         var raceId = Int(ww, "RaceId");
         var race = raceId == 0 ? null : db.All("races").FirstOrDefault(r => Int(r, "Id") == raceId || Int(r, "DalmedorId") == raceId);
@@ -829,7 +856,7 @@ public static class Program
         return 2 * 6_371_000 * Math.Asin(Math.Min(1, Math.Sqrt(h)));
     }
 
-    static async Task<JsonObject?> ReadImage(HttpContext ctx)
+    static async Task<(byte[] Data, string Type, string Name)?> ReadImage(HttpContext ctx)
     {
         if (!ctx.Request.HasFormContentType)
             return null;
@@ -838,11 +865,19 @@ public static class Program
             return null;
         using var ms = new MemoryStream();
         await file.CopyToAsync(ms);
-        // Kept as base64 data: the app's Image.ImageUrl makes a data URI of it.
+        return (ms.ToArray(), file.ContentType, file.FileName);
+    }
+
+    /// <summary>An uploaded image: its bytes kept in Files, served at its Url on the request's own host.</summary>
+    static JsonObject Image(Store db, (byte[] Data, string Type, string Name) file)
+    {
+        var id = db.NewId();
+        var name = id + (Path.HasExtension(file.Name) ? Path.GetExtension(file.Name) : ".jpg");
+        db.Files[name] = (file.Data, file.Type);
         return new JsonObject
         {
-            ["Data"] = Convert.ToBase64String(ms.ToArray()), ["Type"] = file.ContentType,
-            ["Name"] = file.FileName, ["Timestamp"] = Iso(DateTime.Now),
+            ["Id"] = id, ["Url"] = $"{Store.Host.Value}/Files/images/{name}", ["Type"] = file.Type,
+            ["Name"] = file.Name, ["Timestamp"] = Iso(DateTime.Now),
         };
     }
 

@@ -1,7 +1,8 @@
 // DalmedorServer's state: the JSON data file, loaded at start and kept in memory (nothing is
 // written back). Each top-level list holds objects shaped like the app's models (PascalCase
 // names), plus the server's own lists: follows, likes, comments, flags, subscriptions, threadReads.
-// Also the login codes sent and the tokens given out. Callers lock the store while they use it.
+// Also the login codes sent, the tokens given out and the uploaded images' bytes. Callers lock the
+// store while they use it.
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -17,6 +18,12 @@ public sealed class Store
 
     /// <summary>Token handed out at login -> person id.</summary>
     public Dictionary<string, int> Tokens { get; } = new();
+
+    /// <summary>Uploaded images by file name ("1000001.jpg"): their bytes and content type.</summary>
+    public Dictionary<string, (byte[] Data, string Type)> Files { get; } = new();
+
+    /// <summary>The current request's own host ("http://127.0.0.1:5080"): image addresses are built on it.</summary>
+    public static readonly AsyncLocal<string> Host = new();
 
     // Ids for nested entities (personal plan days and their parts, images), apart from the data's.
     int seq = 1_000_000;
@@ -60,12 +67,12 @@ public sealed class Store
 
     public JsonObject? Person(int id) => Find("persons", id);
 
-    /// <summary>A Dalmedor user, always with an Avatar (the app reads Avatar.Url).</summary>
+    /// <summary>A Dalmedor user, always with an Avatar whose Url loads (the blank picture when the member has none).</summary>
     public JsonObject? User(int id)
     {
         var u = Copy(Find("users", id));
-        if (u != null && u["Avatar"] is null)
-            u["Avatar"] = new JsonObject { ["Url"] = "" };
+        if (u != null && string.IsNullOrEmpty(Str(u["Avatar"], "Url")))
+            u["Avatar"] = new JsonObject { ["Url"] = $"{Host.Value}/Files/avatar_100/avatar_{id}.jpg" };
         return u;
     }
 

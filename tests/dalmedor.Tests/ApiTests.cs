@@ -1,10 +1,13 @@
 // ApiTests: ApiService (and WebApi) against the server replacement started by ApiFixture with
-// ApiTestData.json: the login, a read and a write in each area, and the failure values callers
-// get when the server cannot be reached.
+// ApiTestData.json: the login, a read and a write in each area, what the app reads back (images'
+// addresses, saved equipment, a test run's result), and the failure values callers get when the
+// server cannot be reached.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using dalmedor.Enumerations;
@@ -13,6 +16,7 @@ using dalmedor.Models.Forum;
 using dalmedor.Models.Tracking;
 using dalmedor.Models.TrainingPlans;
 using dalmedor.Services;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace dalmedor.Tests
@@ -138,6 +142,40 @@ namespace dalmedor.Tests
         }
 
         [Fact]
+        public async Task AnUploadedImage_AndAMembersAvatar_LoadFromTheirUrls()
+        {
+            api.LogIn("anna@test.se");
+            var path = Path.Combine(Path.GetTempPath(), $"dalmedor-api-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            Assert.True(await ApiService.AddWorkoutImage(1, new FileResult(path)));
+            File.Delete(path);
+            var image = ApiService.GetWorkout(1).Images.Single();
+            using var http = new HttpClient();
+            Assert.Equal(new byte[] { 1, 2, 3 }, await http.GetByteArrayAsync(image.Url));
+            Assert.NotEmpty(await http.GetByteArrayAsync(ApiService.GetDalmedorUser(22).Avatar.Url));
+            Assert.True(await ApiService.DeleteWorkoutImage(1, image.Id));
+        }
+
+        [Fact]
+        public void AWorkoutWithEquipment_SavesAndReadsBack_WithItsSportNamed()
+        {
+            api.LogIn("anna@test.se");
+            // The body carries the equipment's ImageSource, which needs Forms started, as the Droid head does on the phone.
+            System.Reflection.Assembly.Load("dalmedor.Droid");
+            Xamarin.Forms.Forms.Init(null, null);
+            var shoes = ApiService.GetSelectionCollection(21).Equipment.Single();
+            shoes.ToggleEquipment = new Xamarin.Forms.Command(() => { }); // as WorkoutEditViewModel sets it
+            var saved = ApiService.SaveWorkoutToDalmedor(new WorkoutWrapper
+            {
+                UserId = 21, Name = "Med skor", DateTime = new DateTime(2024, 4, 2), Sport = new Sport { Id = 0 },
+                Distance = 3000, Equipment = new List<Equipment> { shoes },
+            });
+            Assert.Equal(("Löpning", "Testskor"), (saved.Sport.Name, saved.Equipments.Single().Name));
+            Assert.Equal("Testskor", ApiService.GetWorkout(saved.WorkoutId).Equipments.Single().Name);
+            Assert.True(ApiService.DeleteWorkout(saved.WorkoutId));
+        }
+
+        [Fact]
         public async Task Goals_ShowProgress_AndAreAddedUpdatedDeleted()
         {
             var anna = api.LogIn("anna@test.se");
@@ -205,6 +243,15 @@ namespace dalmedor.Tests
             Assert.Equal((1, "Testloppet"), (saved.Place, saved.RaceName));
             Assert.Equal(1400.0, ApiService.GetResultForRegistration(41).TotalSeconds);
             Assert.Equal(2, ApiService.GetResultForRegistration(42).Place);
+        }
+
+        [Fact]
+        public void ATestRunsResult_IsStoredWithAnId_AndNotRanked()
+        {
+            api.LogIn("anna@test.se");
+            var saved = ApiService.SaveResult(new Result { RegistrationId = -1, TotalMeters = 1000, TotalSeconds = 300 });
+            Assert.True(saved.Id > 0);
+            Assert.Equal((0, 0), (saved.RaceId, saved.Place));
         }
 
         [Fact]
