@@ -147,12 +147,23 @@ namespace AndroidHost
             typeof(Activity).GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Activity, new object[] { null });
 
             // The activity's application shows its first page after OnCreate, on the main thread.
-            Xamarin.Forms.Application.Current.PageAppearing += (sender, page) =>
+            // Shell's tab pages appear through the application. The activity puts the main page and
+            // modal pages on screen; a page Shell pushes over a modal page has appeared before it
+            // belonged to the application, so only the activity tells of it.
+            Xamarin.Forms.Application.Current.PageAppearing += (sender, page) => Record(page);
+            ((Xamarin.Forms.Platform.Android.FormsAppCompatActivity)Activity).PageShown += (sender, page) => Record(page);
+        }
+
+        void Record(Xamarin.Forms.Page page)
+        {
+            lock (pages)
             {
-                lock (pages)
-                    pages.Add(page);
-                log.WriteLine($"[android] page: {page.GetType().FullName}");
-            };
+                // Most pages the activity puts on screen have just appeared through the application.
+                if (pages.LastOrDefault() == page)
+                    return;
+                pages.Add(page);
+            }
+            log.WriteLine($"[android] page: {page.GetType().FullName}");
         }
     }
 }

@@ -1,14 +1,23 @@
 // A GPS workout as a member records one: on the "Nytt pass" tab the first fix of the GPS (the track
 // file TrackingJobTrack.txt) enables Start; after the countdown the fixes come in through
 // LocationConsentAndroid and LocationService, and "Avsluta" then "Spara träning" send the workout,
-// with its track, to the server, after which the app shows it.
+// with its track, to the server, after which the app shows it. A race result kept while the server
+// was unreachable is sent when the tab appears; a race tapped while it is unreachable ends in an alert.
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using AndroidHost;
+using dalmedor.Models;
+using dalmedor.Models.Tracking;
+using dalmedor.Services;
+using dalmedor.ViewModels;
 using dalmedor.Views;
 using DalmedorServer;
+using PanCardView;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -56,6 +65,60 @@ namespace dalmedor.Tests
                 store.Remove("activities", a => Store.Int(a, "Id") == Store.Int(workout, "ActivityDataId"));
             }
             Environment.SetEnvironmentVariable("DALMEDOR_GPS", null);
+        }
+
+        [Fact]
+        public async Task ARaceResultKeptWhenTheServerWasUnreachableIsSentWhenTheTabAppears_AndItsRaceFinishShows()
+        {
+            api.LogIn("anna@test.se");
+            // As FinishRace keeps a result the server could not take.
+            CacheService.SavePreliminaryResult(new Result { RegistrationId = 41, TotalMeters = 5000, TotalSeconds = 1620 });
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync("//TrackingPage"));
+
+            var finish = await phone.WaitForPage(p => p is RaceFinishPage, Ui.Timeout);
+            Assert.Equal(31, await Ui.Run(() => ((RaceFinishViewModel)finish.BindingContext).RaceId));
+            Assert.Null(CacheService.GetPreliminaryResult());
+            var store = api.Server.Store;
+            lock (store)
+            {
+                Assert.Equal(1620, Store.Dbl(store.All("results").Single(r => Store.Int(r, "RegistrationId") == 41), "TotalSeconds"));
+                store.Remove("results", r => Store.Int(r, "RegistrationId") == 41);
+            }
+        }
+
+        [Fact]
+        public async Task ARaceTappedWhileTheServerIsUnreachableEndsInTheNoContactAlert()
+        {
+            api.LogIn("anna@test.se");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            var page = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            var tab = await Ui.Run(() => Ui.Tree(page).OfType<Frame>().Single(f => f.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => (string)g.CommandParameter == "2")));
+            await Ui.Run(() => ((TapGestureRecognizer)tab.GestureRecognizers[0]).SendTapped(tab));
+            var races = page.FindByName<CoverFlowView>("RacesCarousel");
+            var race = await Ui.Until(() => races.ItemsSource?.Cast<Race>().FirstOrDefault(), "the race card");
+
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            Environment.SetEnvironmentVariable("DALMEDOR_URL", $"http://127.0.0.1:{((IPEndPoint)closed.LocalEndpoint).Port}");
+            closed.Stop();
+            try
+            {
+                // The race's card as the carousel makes it from its template, tapped.
+                await Ui.Run(() =>
+                {
+                    var card = (View)races.ItemTemplate.CreateContent();
+                    card.BindingContext = race;
+                    ((TapGestureRecognizer)card.GestureRecognizers[0]).SendTapped(card);
+                });
+                (await Ui.Dialog("Ingen kontakt med servern")).Answer("OK");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALMEDOR_URL", api.Server.Url);
+                Preferences.Remove("startSliderPos");
+            }
         }
     }
 }

@@ -1,11 +1,13 @@
 // A member's own workout: WorkoutDisplayPage shows it as the server has it, and a new name and
 // note typed on WorkoutEditPage and saved with "Spara" reach the server.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using AndroidHost;
+using dalmedor.Models;
 using dalmedor.ViewModels;
 using dalmedor.Views;
 using DalmedorServer;
@@ -66,6 +68,37 @@ namespace dalmedor.Tests
                 // The other tests of the collection expect the server's data as it started.
                 store.Remove("workouts", w => Store.Int(w, "WorkoutId") == workoutId);
             }
+        }
+
+        [Fact]
+        public async Task EditOpenedFromTheWorkoutShowsTheEquipmentRow_WhichOpensTheList()
+        {
+            var anna = api.LogIn("anna@test.se");
+            var store = api.Server.Store;
+            int workoutId;
+            lock (store)
+                workoutId = Store.Int(store.Add("workouts", JsonNode.Parse($@"{{ ""UserId"": {anna.DalmedorId}, ""DateTime"": ""{Store.Iso(DateTime.Today.AddDays(-1))}"", ""Name"": ""Kvällspass"",
+                    ""Sport"": {{ ""Id"": 0, ""Name"": ""Löpning"" }}, ""WorkoutType"": {{ ""Id"": 1, ""Name"": ""Distans"" }}, ""Images"": [], ""Equipments"": [], ""Friends"": [] }}").AsObject(), "WorkoutId"), "WorkoutId");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync($"{nameof(WorkoutDisplayPage)}?workoutId={workoutId}"));
+            var display = (WorkoutDisplayPage)await phone.WaitForPage(p => p is WorkoutDisplayPage, Ui.Timeout);
+            await Ui.Run(() => display.Descendants().OfType<Button>().Single(b => b.Text == "Redigera").SendClicked());
+            var edit = (WorkoutEditPage)await phone.WaitForPage(p => p is WorkoutEditPage, Ui.Timeout);
+
+            // The equipment list's first row ("Välj utrustning", nothing chosen) as the list makes it from its template.
+            var list = edit.FindByName<CollectionView>("EquipmentCollection");
+            var item = await Ui.Until(() => (list.ItemsSource as IEnumerable<Equipment>)?.FirstOrDefault(), "the equipment list");
+            var row = await Ui.Run(() => (Grid)list.ItemTemplate.CreateContent());
+            await Ui.Run(() => row.BindingContext = item);
+            var name = Ui.Tree(row).OfType<Label>().Single();
+            Assert.Equal(("Välj utrustning", (Color)Application.Current.Resources["Text"], Color.Transparent), (name.Text, name.TextColor, row.BackgroundColor));
+            await Ui.Run(() => row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row));
+            Assert.Equal(180, await Ui.Run(() => edit.FindByName<Label>("EquipmentOpener").Rotation));
+            // The store gives the id out again; the app's cache of workouts must not keep this one.
+            lock (store)
+                store.Remove("workouts", w => Store.Int(w, "WorkoutId") == workoutId);
+            Xamarin.Essentials.Preferences.Remove("Workouts");
         }
     }
 }

@@ -410,7 +410,7 @@ namespace dalmedor.Views
                 {
                     CacheService.SetResult(result);
                     CacheService.SavePreliminaryResult(null);
-                    Shell.Current.GoToAsync($"{nameof(RaceFinishPage)}?raceId={registration.RaceId}&resultId={result.Id}");
+                    Shell.Current.GoToAsync($"{nameof(RaceFinishPage)}?raceId={result.RaceId}&resultId={result.Id}");
                 }
             }
         }
@@ -449,14 +449,12 @@ namespace dalmedor.Views
             }
             else
             {
-                // After this call registration may still be null, and then no race settings are
-                // applied.
+                // After this call registration may still be null (the registrations could not be
+                // read), and then there is no race either.
                 SetRegistration();
 
-                if (registration == null) return;
-
                 // Sätt target length
-                Race = ApiService.GetRace(registration.RaceId);
+                Race = registration == null ? null : ApiService.GetRace(registration.RaceId);
                 // Without the race from the server the start and end window cannot be checked, so
                 // the user is sent back instead of racing.
                 if (Race == null)

@@ -17,6 +17,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public static int ToolbarResource { get; set; }
 
+        /// <summary>Each page the activity puts on screen (the main page, a modal page), once it has appeared.</summary>
+        public event System.EventHandler<Page> PageShown;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -30,7 +33,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             Xamarin.Forms.Application.SetCurrentApplication(application);
-            var host = new PageHost(application);
+            var host = new PageHost(application, page => PageShown?.Invoke(this, page));
             new Handler(Looper.MainLooper).Post(() =>
             {
                 application.SendStart();

@@ -14,11 +14,14 @@ namespace Xamarin.Forms.Platform.Android
     sealed class PageHost
     {
         readonly Application application;
+        readonly System.Action<Page> onShown;
         Page shown;
 
-        public PageHost(Application application)
+        /// <summary>onShown is told of each page put on screen, once it has appeared.</summary>
+        public PageHost(Application application, System.Action<Page> onShown)
         {
             this.application = application;
+            this.onShown = onShown;
             application.DescendantAdded += (s, e) =>
             {
                 EnablePlatform(e.Element);
@@ -53,6 +56,7 @@ namespace Xamarin.Forms.Platform.Android
             EnablePlatform(page);
             LayOut(page);
             page.SendAppearing();
+            onShown(page);
             if (page is Shell shell)
             {
                 shell.PropertyChanged -= OnShellPropertyChanged;
