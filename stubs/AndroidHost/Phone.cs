@@ -55,6 +55,10 @@ namespace AndroidHost
         /// </summary>
         public static Phone Start(System.IO.TextWriter log, bool keepRunningAfterCrash = false)
         {
+            // The phone's locale, as Android gives it to the app: Swedish.
+            var locale = System.Globalization.CultureInfo.GetCultureInfo("sv-SE");
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture = locale;
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.CurrentUICulture = locale;
             StartMainThread(log, keepRunningAfterCrash);
             var phone = new Phone(log);
             var started = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);

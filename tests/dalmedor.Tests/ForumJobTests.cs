@@ -1,5 +1,6 @@
-// Forum tab as a member uses it: the threads come from the server, and a post written in an
-// opened thread (the "Nytt inlägg" button, typed, sent) is stored by the server.
+// Forum tab as a member uses it: the threads come from the server, a row shows its last post's
+// picture, and a post written in an opened thread (the "Nytt inlägg" button, typed, sent) is stored
+// by the server.
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -9,6 +10,7 @@ using dalmedor.Tags;
 using dalmedor.ViewModels;
 using dalmedor.Views;
 using DalmedorServer;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -28,6 +30,9 @@ namespace dalmedor.Tests
         public async Task ThreadsComeFromTheServer_AndAPostInAThreadIsStoredByTheServer()
         {
             api.LogIn("anna@test.se");
+            var store = api.Server.Store;
+            lock (store)
+                store.Find("forumPosts", 62)["PostImage"] = new JsonObject { ["Url"] = api.Server.Url + "/Files/avatar_100/62.jpg" };
             var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
             await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
             await Ui.RunAsync(() => Shell.Current.GoToAsync("//ForumPage"));
@@ -42,6 +47,7 @@ namespace dalmedor.Tests
             {
                 var row = forum.FindByName<CollectionView>("Forum").ItemTemplate.CreateContent() as View;
                 row.BindingContext = thread;
+                Assert.True(Ui.Tree(row).OfType<AvatarView>().Single(a => a.Text == "Bilden laddas...").IsVisible);
                 var tapped = Ui.Tree(row).OfType<StackLayout>().Single(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.CommandParameter == thread));
                 ((TapGestureRecognizer)tapped.GestureRecognizers[0]).SendTapped(tapped);
             });
@@ -53,7 +59,6 @@ namespace dalmedor.Tests
                 page.FindByName<Button>("SendCommentButton").SendClicked();
             });
 
-            var store = api.Server.Store;
             bool Mine(JsonObject p) => Store.Int(p, "ForumThreadId") == 51 && Store.Int(p, "CreatorUserId") == 21 && Store.Str(p, "MessageText") == "Jag hänger med!";
             await Ui.Until(() =>
             {
@@ -65,6 +70,7 @@ namespace dalmedor.Tests
             {
                 store.Remove("forumPosts", Mine);
                 store.Remove("threadReads", r => Store.Int(r, "UserId") == 21);
+                store.Find("forumPosts", 62).Remove("PostImage");
             }
         }
 

@@ -1,6 +1,7 @@
 // Following a free training plan as a member does: under "Alla program" of TrainingPlans the plan
 // is tapped, its overview takes a start date from the date picker and "Följ programmet"; the server
-// then has the personal plan, and back under "Mina program" the app lists it.
+// then has the personal plan, and back under "Mina program" the app lists it; started anew, the app
+// shows today's session of it there.
 using System;
 using System.IO;
 using System.Linq;
@@ -30,7 +31,7 @@ namespace dalmedor.Tests
         public async Task AFollowedFreePlanIsStoredAndListedUnderMinaProgram()
         {
             var anna = api.LogIn("anna@test.se");
-            var start = DateTime.Today.AddDays(14);
+            var start = DateTime.Today;
             var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
             await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
             await Ui.RunAsync(() => Shell.Current.GoToAsync("TrainingPlans"));
@@ -61,6 +62,19 @@ namespace dalmedor.Tests
             await Ui.Run(() => Tap((View)plans.FindByName<Label>("MyProgramsLabel").Parent));
             var mine = await Ui.Until(() => list.IsLoading ? null : list.MyTrainingPlans?.SingleOrDefault(p => p.Plan.Name == "Gratisprogrammet"), "Mina program");
             Assert.Equal((start, start.AddDays(6)), (mine.FirstDay, mine.LastDay));
+
+            // Started anew, the start page caches today's session, which TrainingPlans then shows.
+            phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            var startPage = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.Until(() => startPage.BindingContext is FeedViewModel feed && feed.TodaysTraining.Count > 0 && !feed.IsLoadingPlan, "today's session on the start page");
+            await Ui.RunAsync(() => Shell.Current.GoToAsync("TrainingPlans"));
+            plans = (TrainingPlans)await phone.WaitForPage(p => p is TrainingPlans, Ui.Timeout);
+            list = await Ui.Run(() => (TrainingPlansViewModel)plans.BindingContext);
+            await Ui.Run(() => Tap((View)plans.FindByName<Label>("MyProgramsLabel").Parent));
+            mine = await Ui.Until(() => list.IsLoading ? null : list.MyTrainingPlans?.SingleOrDefault(p => p.Plan.Name == "Gratisprogrammet"), "Mina program");
+            Assert.Equal(("Lugnt pass", 4000d), (mine.TodaysTraining.Single().Title, mine.TodaysTraining.Single().DistanceFrom));
+            Assert.EndsWith("dag 1 av 7", mine.TodaysTrainingHeadingText);
+            Xamarin.Essentials.Preferences.Remove("TodaysTraining");
             lock (store)
             {
                 // The shared server's other tests see Anna's plans: this one goes again.

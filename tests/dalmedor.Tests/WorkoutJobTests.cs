@@ -1,5 +1,5 @@
-// A member's own workout: WorkoutDisplayPage shows it as the server has it, and a new name and
-// note typed on WorkoutEditPage and saved with "Spara" reach the server.
+// A member's own workout: WorkoutDisplayPage shows it as the server has it, and a new name, note
+// and distance typed on WorkoutEditPage and saved with "Spara" reach the server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +27,7 @@ namespace dalmedor.Tests
         }
 
         [Fact]
-        public async Task TheWorkoutIsShown_AndItsEditedNameAndNoteAreStoredByTheServer()
+        public async Task TheWorkoutIsShown_AndItsEditedNameNoteAndDistanceAreStoredByTheServer()
         {
             var anna = api.LogIn("anna@test.se");
             var store = api.Server.Store;
@@ -54,6 +54,16 @@ namespace dalmedor.Tests
             {
                 edit.Descendants().OfType<Entry>().Single(e => e.Placeholder == "Namn").Text = "Morgonpass";
                 edit.Descendants().OfType<Editor>().Single(e => e.Placeholder == "Anteckning").Text = "Lätt och fint";
+                edit.Descendants().OfType<Entry>().Single(e => e.Placeholder == "Distans").Text = "9.5";
+                edit.Descendants().OfType<Button>().Single(b => b.Text == "Spara").SendClicked();
+            });
+            // The phone is Swedish: a decimal point is refused, a decimal comma taken.
+            var refused = await Ui.Dialog("Oj, nu blev det fel!");
+            Assert.Contains("distans", refused.Message);
+            refused.Answer("OK");
+            await Ui.Run(() =>
+            {
+                edit.Descendants().OfType<Entry>().Single(e => e.Placeholder == "Distans").Text = "21,3";
                 edit.Descendants().OfType<Button>().Single(b => b.Text == "Spara").SendClicked();
             });
 
@@ -65,6 +75,7 @@ namespace dalmedor.Tests
             lock (store)
             {
                 Assert.Equal("Lätt och fint", Store.Str(store.Find("workouts", workoutId, "WorkoutId"), "NotePublic"));
+                Assert.Equal(21300, (double)store.Find("workouts", workoutId, "WorkoutId")["Distance"], 3);
                 // The other tests of the collection expect the server's data as it started.
                 store.Remove("workouts", w => Store.Int(w, "WorkoutId") == workoutId);
             }

@@ -264,7 +264,7 @@ namespace dalmedor.ViewModels
                     if (tpList.Count == 1)
                     {
                         var pte = tpList[0];
-                        CacheService.SetTodaysTraining(pte.SubEntities);
+                        CacheService.SetTodaysTraining(tpList);
                         foreach (var se in pte.SubEntities)
                         {
                             // A session with neither distance nor duration set gets its totals
