@@ -2,7 +2,8 @@
 // file TrackingJobTrack.txt) enables Start; after the countdown the fixes come in through
 // LocationConsentAndroid and LocationService, and "Avsluta" then "Spara träning" send the workout,
 // with its track, to the server, after which the app shows it. A race result kept while the server
-// was unreachable is sent when the tab appears; a race tapped while it is unreachable ends in an alert.
+// was unreachable is sent when the tab appears; a race tapped while it is unreachable ends in an alert;
+// a test run from the races tab opens the race page as a test race.
 using System;
 using System.IO;
 using System.Linq;
@@ -85,6 +86,28 @@ namespace dalmedor.Tests
             {
                 Assert.Equal(1620, Store.Dbl(store.All("results").Single(r => Store.Int(r, "RegistrationId") == 41), "TotalSeconds"));
                 store.Remove("results", r => Store.Int(r, "RegistrationId") == 41);
+            }
+        }
+
+        [Fact]
+        public async Task ATestRunFromTheRacesTabOpensTheRacePageAsATestRace()
+        {
+            api.LogIn("anna@test.se");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            var page = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            var tab = await Ui.Run(() => Ui.Tree(page).OfType<Frame>().Single(f => f.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => (string)g.CommandParameter == "2")));
+            await Ui.Run(() => ((TapGestureRecognizer)tab.GestureRecognizers[0]).SendTapped(tab));
+            await Ui.Until(() => page.FindByName<CoverFlowView>("RacesCarousel").SelectedItem, "the race card");
+            try
+            {
+                await Ui.Run(Ui.Tree(page).OfType<Button>().Single(b => b.Text == "Testa loppet").SendClicked);
+                (await Ui.Dialog("Välj distans för testloppet")).Answer("1 km");
+                var race = (TrackingPage)await phone.WaitForPage(p => p is TrackingPage, Ui.Timeout);
+                await Ui.Until(() => race.FindByName<Label>("TitleBar").Text == "Testlopp 1,0 km", "the test race's title");
+            }
+            finally
+            {
+                Preferences.Remove("startSliderPos");
             }
         }
 

@@ -116,11 +116,11 @@ namespace dalmedor.Views
         {
             if (query.TryGetValue("regId", out string regId))
             {
-                RegistrationId = int.Parse(regId);
+                RegistrationId = int.Parse(Uri.UnescapeDataString(regId));
             }
             if (query.TryGetValue("testDistance", out string testDistance))
             {
-                TestDistance = int.Parse(testDistance);
+                TestDistance = int.Parse(Uri.UnescapeDataString(testDistance));
             }
         }
 
