@@ -92,12 +92,7 @@ namespace dalmedor.Tests
         [Fact]
         public async Task ATestRunFromTheRacesTabOpensTheRacePageAsATestRace()
         {
-            api.LogIn("anna@test.se");
-            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
-            var page = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
-            var tab = await Ui.Run(() => Ui.Tree(page).OfType<Frame>().Single(f => f.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => (string)g.CommandParameter == "2")));
-            await Ui.Run(() => ((TapGestureRecognizer)tab.GestureRecognizers[0]).SendTapped(tab));
-            await Ui.Until(() => page.FindByName<CoverFlowView>("RacesCarousel").SelectedItem, "the race card");
+            var (phone, page, _) = await OpenTheRacesTab();
             try
             {
                 await Ui.Run(Ui.Tree(page).OfType<Button>().Single(b => b.Text == "Testa loppet").SendClicked);
@@ -114,13 +109,8 @@ namespace dalmedor.Tests
         [Fact]
         public async Task ARaceTappedWhileTheServerIsUnreachableEndsInTheNoContactAlert()
         {
-            api.LogIn("anna@test.se");
-            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
-            var page = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
-            var tab = await Ui.Run(() => Ui.Tree(page).OfType<Frame>().Single(f => f.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => (string)g.CommandParameter == "2")));
-            await Ui.Run(() => ((TapGestureRecognizer)tab.GestureRecognizers[0]).SendTapped(tab));
+            var (_, page, race) = await OpenTheRacesTab();
             var races = page.FindByName<CoverFlowView>("RacesCarousel");
-            var race = await Ui.Until(() => races.ItemsSource?.Cast<Race>().FirstOrDefault(), "the race card");
 
             var closed = new TcpListener(IPAddress.Loopback, 0);
             closed.Start();
@@ -142,6 +132,18 @@ namespace dalmedor.Tests
                 Environment.SetEnvironmentVariable("DALMEDOR_URL", api.Server.Url);
                 Preferences.Remove("startSliderPos");
             }
+        }
+
+        /// <summary>Anna's start page with its "Lopp" tab tapped, once the first race card is there.</summary>
+        async Task<(Phone, StartPage, Race)> OpenTheRacesTab()
+        {
+            api.LogIn("anna@test.se");
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            var page = (StartPage)await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            var tab = await Ui.Run(() => Ui.Tree(page).OfType<Frame>().Single(f => f.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => (string)g.CommandParameter == "2")));
+            await Ui.Run(() => ((TapGestureRecognizer)tab.GestureRecognizers[0]).SendTapped(tab));
+            var races = page.FindByName<CoverFlowView>("RacesCarousel");
+            return (phone, page, await Ui.Until(() => races.ItemsSource?.Cast<Race>().FirstOrDefault(), "the race card"));
         }
     }
 }
