@@ -13,7 +13,7 @@ namespace dalmedor.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Convert selected date to local time
-            return DateTime.SpecifyKind(((DateChangedEventArgs)value).NewDate, DateTimeKind.Utc).ToLocalTime();
+            return DateTime.SpecifyKind(((DateChangedEventArgs)value).NewDate, DateTimeKind.Local);
         }
 
         /// <inheritdoc/>
