@@ -31,7 +31,8 @@ namespace dalmedor.Converters {
             }
 
             //Removeing last \n character
-            formattedText.Spans[(formattedText.Spans.Count -1)].Text = formattedText.Spans[(formattedText.Spans.Count - 1)].Text.TrimEnd('\n');
+            if (formattedText.Spans.Count > 0)
+                formattedText.Spans[(formattedText.Spans.Count -1)].Text = formattedText.Spans[(formattedText.Spans.Count - 1)].Text.TrimEnd('\n');
             return formattedText;
         }
 
