@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using dalmedor.Converters;
+using dalmedor.Models;
 using dalmedor.Utils;
 using Xunit;
 
@@ -41,6 +42,14 @@ namespace dalmedor.Tests
             Assert.Equal("999 m", DistanceUtils.MetersToKm(999.9));
             Assert.Equal("1,23 km", DistanceUtils.MetersToKm(1234.7));
             Assert.Equal("2 km", DistanceUtils.MetersToKm(2000));
+        }
+
+        [Fact]
+        public void RaceTimesUseTheTwentyFourHourClock()
+        {
+            Assert.EndsWith(" 18:30", new Race { Date = new DateTime(2026, 6, 1, 18, 30, 0) }.VirtualRaceDates);
+            var window = new Race { VirtualStartAt = new DateTime(2026, 6, 1, 14, 0, 0), VirtualEndAt = new DateTime(2026, 6, 1, 16, 0, 0) };
+            Assert.EndsWith(" kl. 14:00–16:00", window.VirtualRaceDates);
         }
 
         [Fact]

@@ -60,10 +60,10 @@ namespace dalmedor.Models
                     // for spans of a day or more.
                     if ((VirtualEndAt.Value - VirtualStartAt.Value).Hours < 23)
                     {
-                        txt.Append($" kl. {VirtualStartAt.Value:hh:mm}");
+                        txt.Append($" kl. {VirtualStartAt.Value:HH:mm}");
                         // A window shorter than one hour shows only the start time.
                         if ((VirtualEndAt.Value - VirtualStartAt.Value).Hours > 0)
-                            txt.Append($"–{VirtualEndAt.Value:hh:mm}");
+                            txt.Append($"–{VirtualEndAt.Value:HH:mm}");
                     }
                     return txt.ToString();
                 }
@@ -74,11 +74,11 @@ namespace dalmedor.Models
                 // The times are added unless the window starts at hour 0 and ends at hour 23,
                 // which means the whole days.
                 if (VirtualStartAt.Value.Hour > 0 || VirtualEndAt.Value.Hour < 23)
-                    txt.Append($" kl. {VirtualStartAt.Value:hh:mm}");
+                    txt.Append($" kl. {VirtualStartAt.Value:HH:mm}");
                 
                 txt.Append($" – {VirtualEndAt.Value:%d MMMM}");
                 if (VirtualStartAt.Value.Hour > 0 || VirtualEndAt.Value.Hour < 23)
-                    txt.Append($" kl. {VirtualEndAt.Value:hh:mm}");
+                    txt.Append($" kl. {VirtualEndAt.Value:HH:mm}");
 
                 return txt.ToString();
             }
@@ -86,7 +86,7 @@ namespace dalmedor.Models
             {
                 // The time is shown only when the hour is non-zero, so a time such as 00:30 is not
                 // shown.
-                return Date.Value.ToString("d MMMM " + (Date.Value.Hour != 0 ? "hh:mm" : ""));
+                return Date.Value.ToString("d MMMM " + (Date.Value.Hour != 0 ? "HH:mm" : ""));
             }
 
             return "";
