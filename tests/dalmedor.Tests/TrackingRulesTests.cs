@@ -1,5 +1,6 @@
 using System;
 using dalmedor.Models;
+using dalmedor.Models.Speech;
 using dalmedor.Models.Tracking;
 using dalmedor.Services;
 using Xunit;
@@ -72,6 +73,18 @@ namespace dalmedor.Tests
 
             Assert.Equal(4321, result.TotalMeters);
             Assert.Equal(1234, result.TotalSeconds);
+        }
+
+        [Fact]
+        public void SpokenSplitsGoOnAfterAFixThatSkipsAMark()
+        {
+            var speech = new SpeechSettings(true, false, true, false, false, false, IntervalEnum.Hundred);
+
+            Assert.False(speech.ShouldSpeak(50, 20));
+            // One fix past both the 100 m and the 200 m mark speaks once.
+            Assert.True(speech.ShouldSpeak(250, 90));
+            Assert.False(speech.ShouldSpeak(290, 100));
+            Assert.True(speech.ShouldSpeak(310, 110));
         }
     }
 }

@@ -50,7 +50,7 @@ namespace dalmedor.Models.Speech
                     LastSplitTotalSeconds = totSec - LastTotalSeconds;
                     LastTotalSeconds = totSec;
 
-                    NumberOfSpeaks++;
+                    NumberOfSpeaks = i > 0 ? System.Math.Max(NumberOfSpeaks + 1, (int)(currDist / i)) : NumberOfSpeaks + 1;
 
                     return true;
                 }
