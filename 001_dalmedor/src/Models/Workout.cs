@@ -88,9 +88,9 @@ namespace dalmedor.Models
             var storedSport = Preferences.Get ("lastUsedSport", 1);
             var storedType = Preferences.Get("lastUsedType", -1);
             // The stored type index goes through the same sport mapping as the sport. An unset
-            // type (-1) therefore maps to 0, not -1.
+            // type (-1) is kept as -1.
             var sportId = Models.Sport.GetDalmedorId(storedSport);
-            var typeId = Models.Sport.GetDalmedorId(storedType);
+            var typeId = storedType == -1 ? -1 : Models.Sport.GetDalmedorId(storedType);
             var workoutType = new WorkoutType();
             foreach (var type in collection.MainWorkoutTypes)
             {
