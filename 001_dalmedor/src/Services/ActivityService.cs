@@ -14,8 +14,6 @@ namespace dalmedor.Services
 
         }
 
-        private long TimeZoneOffsetTics = DateTime.Now.Ticks - DateTime.UtcNow.Ticks;
-
         public Activity Activity { get; set; }
 
         public Result GetResult(Person person, Registration registration, double targetMeters, int targetSeconds, double stopMeters = 0, double stopSeconds = 0)
@@ -225,10 +223,9 @@ namespace dalmedor.Services
                     return 0;
                 }
 
-                // The last fix's timestamp is shifted by the offset between local and UTC time
-                // captured when this service is created, before it is subtracted from the previous
-                // fix's timestamp.
-                double seconds = (finish.Timestamp.AddTicks(TimeZoneOffsetTics) - start.Timestamp).TotalSeconds;
+                // The previous fix's timestamp is subtracted from the last fix's timestamp; both
+                // carry their offsets, so the difference is absolute time.
+                double seconds = (finish.Timestamp - start.Timestamp).TotalSeconds;
                 double meters = Location.CalculateDistance(start, finish, DistanceUnits.Kilometers) * 1000;
 
                 metersPerSecond = meters / seconds;
