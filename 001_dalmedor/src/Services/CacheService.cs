@@ -144,7 +144,12 @@ namespace dalmedor.Services
             }
 
             // If not in cache, search 
-            List<Registration> registrations = ApiService.GetRegistrationsForPerson(CacheService.GetPerson().Id);
+            Person person = CacheService.GetPerson();
+            if (person == null)
+            {
+                return null;
+            }
+            List<Registration> registrations = ApiService.GetRegistrationsForPerson(person.Id);
             // A single registration is taken whatever its status. With several, the first Active
             // one wins. With none, or none active, the result is null and nothing is cached.
             if (registrations.Count == 1)
