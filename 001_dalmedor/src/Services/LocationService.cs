@@ -45,14 +45,21 @@ namespace dalmedor.Services
 
         /// <summary>
         /// Geolocation is called on the main thread, and the result reaches the caller through a
-        /// TaskCompletionSource. An exception inside the lambda never completes the task.
+        /// TaskCompletionSource. An exception inside the lambda faults the task.
         /// </summary>
         private Task<Location> GetLocationFromPhone()
         {
             TaskCompletionSource<Location> locationTaskCompletionSource = new TaskCompletionSource<Location>();
             Device.BeginInvokeOnMainThread(async () => {
-                GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Best, TimeSpan.FromMilliseconds(locationWaitTimeMs));
-                locationTaskCompletionSource.SetResult(await Geolocation.GetLocationAsync(request));
+                try
+                {
+                    GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Best, TimeSpan.FromMilliseconds(locationWaitTimeMs));
+                    locationTaskCompletionSource.SetResult(await Geolocation.GetLocationAsync(request));
+                }
+                catch (Exception ex)
+                {
+                    locationTaskCompletionSource.TrySetException(ex);
+                }
             });
             return locationTaskCompletionSource.Task;
         }
