@@ -82,6 +82,7 @@ namespace dalmedor.ViewModels.Modules
             }
 
             this.loadingPos = Pos;
+            this.cts = new CancellationTokenSource();
             this.IsLoadingGoals = true;
             this.IsGoalsRefreshEnabled = false;
             this.OnPropertyChanged("IsGoalsRefreshEnabled");
@@ -110,7 +111,7 @@ namespace dalmedor.ViewModels.Modules
                 case 0:
                     goals = goals.FindAll(o => o.DateTo.Date < DateTime.Today); // Old goals
                     // Past goals are shown with the latest end date first.
-                    goals.Sort((a, b) => a.DateTo < b.DateTo ? 1 : -1);
+                    goals.Sort((a, b) => b.DateTo.CompareTo(a.DateTo));
                     break;
                 case 2:
                     goals = goals.FindAll(o => o.DateFrom.Date > DateTime.Today); // Future goals
