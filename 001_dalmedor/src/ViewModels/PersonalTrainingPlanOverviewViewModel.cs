@@ -104,7 +104,8 @@ namespace dalmedor.ViewModels
                         // Counting today as a day gives 1-based weeks: start Monday, today the
                         // following Monday is 7 days later, (7+1)/7 rounds up to week 2; today
                         // equal to StartDate gives week 1.
-                        CurrentWeek = (int) Math.Ceiling(((DateTime.Today - StartDate).TotalDays + 1) / 7);
+                        var weekStart = StartDate.AddDays(-TimeUtils.IsoDayOfWeek(StartDate));
+                        CurrentWeek = (int) Math.Ceiling(((DateTime.Today - weekStart).TotalDays + 1) / 7);
                     }
 
                     // Free plans can always be moved; paid plans only while created within the
