@@ -123,9 +123,9 @@ namespace dalmedor.ViewModels
             //which week should be shown   
             if (WeekIx == 0)
             {
-                // Week 0 means "pick for me": today's 0-based week from FirstDay plus one. This
-                // assumes FirstDay has a value.
-                WeekIx = (int)Math.Floor((DateTime.Today - TrainingPlan.FirstDay.Value.Date).TotalDays / 7.0) + 1;
+                // Week 0 means "pick for me": today's 0-based calendar week from the week start
+                // containing FirstDay plus one, or week 1 when FirstDay is unset.
+                WeekIx = (TrainingPlan.FirstDay != null) ? (int)Math.Floor((DateTime.Today - TrainingPlan.FirstDay.Value.Date.AddDays(-TimeUtils.IsoDayOfWeek(TrainingPlan.FirstDay.Value))).TotalDays / 7.0) + 1 : 1;
             }
 
             if (WeekIx < 1) { WeekIx = 1; }
@@ -135,9 +135,10 @@ namespace dalmedor.ViewModels
 
             WeekNumber = WeekIx;
 
-            // Monday-aligned start (index 0) of the calendar week containing FirstDay, used for
-            // the picker date labels.
-            var week1 = TrainingPlan.FirstDay.Value.AddDays(-TimeUtils.IsoDayOfWeek(TrainingPlan.FirstDay.Value));
+            // Monday-aligned start (index 0) of the calendar week containing FirstDay (or today
+            // when unset), used for the picker date labels.
+            var firstDay = TrainingPlan.FirstDay ?? DateTime.Today;
+            var week1 = firstDay.AddDays(-TimeUtils.IsoDayOfWeek(firstDay));
             WeekPickerItems = new List<string>();
 
             for (var i = 0; i < totalWeeks; i++)
