@@ -201,9 +201,9 @@ namespace dalmedor.ViewModels
             IsLoading = true;
             OnPropertyChanged(nameof(IsLoading));
 
-            // Plans are gathered into the unfiltered backing list, and Filter always works from
-            // that list.
-            allTrainingPlans = new List<TrainingPlan>();
+            // Plans are gathered into a local list that then becomes the unfiltered backing list,
+            // and Filter always works from that list.
+            var plans = new List<TrainingPlan>();
             // IsNewOrg marks the first plan of each organisation so a group header can be shown.
             // Starting at 1 means plans from organisation 1 at the top get no header.
             var currentOrg = 1;
@@ -219,10 +219,11 @@ namespace dalmedor.ViewModels
                         orgPlans[i].IsNewOrg = orgPlans[i].OrganizationId != currentOrg;
                         currentOrg = orgPlans[i].OrganizationId;
                     }
-                    allTrainingPlans.AddRange(orgPlans);
+                    plans.AddRange(orgPlans);
                 }
             }
 
+            allTrainingPlans = plans;
             AllTrainingPlans = allTrainingPlans;
 
             IsLoading = false;
