@@ -750,7 +750,7 @@ namespace dalmedor.ViewModels {
         }
         async Task LoadPhotoAsync(Xamarin.Essentials.FileResult photo) {
             if (photo == null) {
-                Photo = null;
+                Photo = WorkoutImage == null ? null : Photo;
                 return;
             }
             Photo = photo;
