@@ -27,6 +27,8 @@ namespace dalmedor.Views
 
 		public bool IsCurrentUser { get; set; }
 
+		private EventHandler _deskDisappearing;
+
 		#endregion
 
         #region Constructor
@@ -172,7 +174,7 @@ namespace dalmedor.Views
             if (!_isMultiView)
                 return;
 
-            var labelMulti = _calendar.FindByName<Label>("labelMulti");
+            var labelMulti = _calendar?.FindByName<Label>("labelMulti");
 
             var list = new List<Workout>();
 
@@ -192,7 +194,8 @@ namespace dalmedor.Views
                     _calendar.IsMulti = false;
             }
 
-            labelMulti.Text = title;
+            if (labelMulti != null)
+                labelMulti.Text = title;
         }
 
         /// <summary>
@@ -298,12 +301,13 @@ namespace dalmedor.Views
                 if (!string.IsNullOrEmpty(swipe.CommandParameter.ToString()))
                 {
                     var app = Xamarin.Forms.Application.Current as App;
-                    // The month is reloaded before the local delete happens.
-                    await LoadMonth(Month);
 
                     // The local copy is always deleted. The server is told only when online, so an
                     // offline delete stays local.
                     await app.Model.MyDB.DeleteAsync(app.Model.MyDB.FindWorkout(swipe.CommandParameter.ToString()));
+
+                    // The month is reloaded after the local delete.
+                    await LoadMonth(Month);
 
                     Favorites.LoadFavorites();
 
@@ -327,8 +331,8 @@ namespace dalmedor.Views
             if (sender is DateTime date)
             {
                 var app = Xamarin.Forms.Application.Current as App;
-                // The lookup uses the signed-in user's id, not DalmedorUserId.
-                var workout = app.Model.MyDB.FindWorkout(date, User.Instance.DalmedorUserId);
+                // The lookup uses the id of the user whose calendar is shown.
+                var workout = app.Model.MyDB.FindWorkout(date, DalmedorUserId);
                 var selectedDate = date;
 
                 if(!(_calendar is null))
@@ -356,7 +360,7 @@ namespace dalmedor.Views
                 {
                     workout.TypeName = app.Model.MyDB.GetCsStype(workout.CsStypeId).TypeName;
 
-                    if (workout.WorkoutId != "newID" && workout.Timestamp == null || workout.Timestamp.Value.DayOfYear < DateTime.Now.DayOfYear)
+                    if (workout.WorkoutId != "newID" && workout.Timestamp == null || workout.Timestamp != null && workout.Timestamp.Value.DayOfYear < DateTime.Now.DayOfYear)
                     {
 						// Shake detection is paused while the desk is open and resumed in the
 						// Disappearing handler below. The IsMonitoring checks keep Start and Stop
@@ -369,7 +373,13 @@ namespace dalmedor.Views
 
 						// Runs when newDesk disappears. It removes the desk entry and moves the
 						// workout to the picked day.
-						newDesk.Disappearing += async (sender2, e2) => {
+						if (_deskDisappearing != null)
+							newDesk.Disappearing -= _deskDisappearing;
+
+						_deskDisappearing = async (sender2, e2) => {
+
+							newDesk.Disappearing -= _deskDisappearing;
+							_deskDisappearing = null;
 
 							await app.Model.DeskService.DeleteAsync(workout.WorkoutId);
 
@@ -391,6 +401,7 @@ namespace dalmedor.Views
 							}
 
 						};
+						newDesk.Disappearing += _deskDisappearing;
 
 						// Start and end are equal, so the duration is zero.
 						workout.DateTimeEnd = workout.DateTime;
@@ -470,7 +481,7 @@ namespace dalmedor.Views
                 grid.SetBinding(VisualElement.OpacityProperty, "Opacity");
 
                 var tap = new TapGestureRecognizer();
-                tap.Tapped += DisplayWorkout;
+                tap.Tapped += (s, args) => DisplayWorkout(((Workout)((BindableObject)s).BindingContext).DateTime, args);
                 tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "WorkoutId");
                 grid.GestureRecognizers.Add(tap);
 
