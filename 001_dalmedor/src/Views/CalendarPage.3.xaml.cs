@@ -83,8 +83,8 @@ namespace dalmedor.Views
 
                 bool userHasLiked = false;
 
-                // Blocks the UI thread until the workout has been fetched.
-                Workout workout = Task.Run(() => ApiService.GetWorkoutAsync(workoutId)).Result;
+                // Waits for the workout to be fetched without blocking the UI thread.
+                Workout workout = await ApiService.GetWorkoutAsync(workoutId);
                 // When the returned workout does not match the requested id, nothing happens and
                 // no message is shown.
                 if(workout.WorkoutId == workoutId)
