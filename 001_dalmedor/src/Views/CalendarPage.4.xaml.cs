@@ -124,6 +124,8 @@ namespace dalmedor.Views
         /// </summary>
         private async void LoadData()
         {
+            try
+            {
             StorageService ss = StorageService.Instance;
 
             List<Workout> new_workouts = await ApiService.Instance.LoadWorkoutFromAPI(userModel.User.ID, _loadDataCancel.Token);
@@ -362,7 +364,7 @@ namespace dalmedor.Views
                                         StorageService.Instance.RetrieveOfflineWorkouts(userModel.User.ID, replaceResumed: true);
                                         // Opens a modal page whose action retrieves offline
                                         // workouts again, this time without replaceResumed.
-                                        Navigation.PushModalAsync(new StaticContentPage(async () => await StorageService.Instance.RetrieveOfflineWorkouts(userModel.User.ID)));
+                                        MainThread.BeginInvokeOnMainThread(() => Navigation.PushModalAsync(new StaticContentPage(async () => await StorageService.Instance.RetrieveOfflineWorkouts(userModel.User.ID))));
                                     }
                                 }
                             }
@@ -370,6 +372,10 @@ namespace dalmedor.Views
                     }
                 }
             });
+            }
+            catch (OperationCanceledException)
+            {
+            }
         }
 
         /// <summary>
