@@ -31,9 +31,8 @@ namespace dalmedor.Views
         {
             try
             {
-                // The label is set from the date that was selected before the swipe, since it is
-                // read before SelectedDate is updated on the next line.
-                FingerMovedLbl.Text = SelectedView.SelectedDate.ToStandardString("dd MMM yyyy");
+                // The label is set from the date that was swiped to.
+                FingerMovedLbl.Text = e.SwipedToDate.Value.ToStandardString("dd MMM yyyy");
                 SelectedView.SelectedDate = e.SwipedToDate.Value;
                 calendarModel.SelectedDate = SelectedView.SelectedDate;
                 // Clearing first keeps workouts from the previous day from mixing with the ones
