@@ -64,8 +64,24 @@ namespace dalmedor.Views
         {
             // On reconnect the data is reloaded, because the view model may have been built
             // without a connection.
-            this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
+            if (CalendarType == 2) ReloadPlans();
+            else this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
         }
+    }
+
+    private async void ReloadPlans()
+    {
+        int progId = 0;
+        List<PersonalTrainingPlan> myProgs = await ApiService.GetMyTrainingPlansAsync();
+        foreach (PersonalTrainingPlan ptp in myProgs)
+        {
+            if (ptp.FirstDay != null && ptp.FirstDay.Value.Date <= DateTime.Today.AddDays(7)
+                && ptp.LastDay != null && ptp.LastDay.Value.Date >= DateTime.Today.AddDays(-28))
+            {
+                progId = ptp.Id;
+            }
+        }
+        if (CalendarType == 2) this.BindingContext = new PersonalTrainingPlanWeekViewModel(progId, 0);
     }
 
     protected override void OnAppearing()
