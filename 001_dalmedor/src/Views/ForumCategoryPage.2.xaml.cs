@@ -17,8 +17,14 @@ namespace dalmedor.Views
 
         async void OnPickPhotoAsyncClicked()
         {
-          var photo = await MediaPicker.PickPhotoAsync();
-          await LoadPhotoAsync(photo);
+          try
+          {
+            var photo = await MediaPicker.PickPhotoAsync();
+            await LoadPhotoAsync(photo);
+          }
+          catch (Exception)
+          {
+          }
         }
 
 
