@@ -81,13 +81,13 @@ namespace dalmedor.Views
             SetBindingContext(); // enough code
         }
 
-        private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        private async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             NoInternetAvailable = (e.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
             if (!NoInternetAvailable)
             {
-                Thread.Sleep(5000); // give it time
+                await Task.Delay(5000); // give it time
                 SetBindingContext();
 
             }
@@ -114,8 +114,16 @@ namespace dalmedor.Views
                 NewForumThreadButton.IsEnabled = true; // prevent quick obe-open
             }
             IsCameraActive = false;
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }
 
         void SetInternetVisibilty(bool unvailable)
