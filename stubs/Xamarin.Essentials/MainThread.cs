@@ -4,6 +4,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 
 [assembly: InternalsVisibleTo("Mono.Android")]
 
@@ -19,6 +20,24 @@ namespace Xamarin.Essentials
                 action();
             else
                 Main.Post(_ => action(), null);
+        }
+
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
+        {
+            var done = new TaskCompletionSource<object>();
+            BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    await funcTask();
+                    done.SetResult(null);
+                }
+                catch (Exception ex)
+                {
+                    done.SetException(ex);
+                }
+            });
+            return done.Task;
         }
     }
 }

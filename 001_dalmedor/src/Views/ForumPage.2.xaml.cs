@@ -97,9 +97,9 @@ namespace dalmedor.Views
         private async                           void ChangePhoto(object sender, EventArgs e)
         {
             try {
-                // The picker and the photo loading are dispatched to the main thread; exceptions
-                // thrown inside this lambda are not caught by the surrounding try.
-                MainThread.BeginInvokeOnMainThread( async () => 
+                // The picker and the photo loading are dispatched to the main thread and awaited,
+                // so exceptions thrown inside this lambda reach the surrounding try.
+                await MainThread.InvokeOnMainThreadAsync( async () => 
                     {   var photo               = await MediaPicker.PickPhotoAsync();
                         await                       LoadPhotoAsync(photo);
                     }
