@@ -76,7 +76,7 @@ namespace dalmedor.Views
 			SetInternetVisibilty(NoInternetAvailable);
 		}
 
-		private void Connectivity_ConnectivityChanged(object sender, Xamarin.Essentials.ConnectivityChangedEventArgs e)
+		private async void Connectivity_ConnectivityChanged(object sender, Xamarin.Essentials.ConnectivityChangedEventArgs e)
 		{
 			NoInternetAvailable = e.NetworkAccess != NetworkAccess.Internet;
 			SetInternetVisibilty(NoInternetAvailable);
@@ -85,7 +85,7 @@ namespace dalmedor.Views
 			if (!NoInternetAvailable)
 			{
 				// Wait for connection to settle to avoid timing errors
-				System.Threading.Thread.Sleep(5000);
+				await Task.Delay(5000);
 				SetBindingContext();
 			}
 		}
