@@ -85,8 +85,15 @@ namespace dalmedor.Views
         }
         private async void PickAndShow()
         {
-            FileResult photo = await MediaPicker.PickPhotoAsync();
-            await LoadPhotoAsync(photo);
+            try
+            {
+                FileResult photo = await MediaPicker.PickPhotoAsync();
+                await LoadPhotoAsync(photo);
+            }
+            catch (Exception)
+            {
+                // Permission exceptions (and other) are normal and not a bug in Xamarin.Essentials
+            }
         }
 
         public void ShowConfirmation(string icon, Color iconColor, string text, double duration)
