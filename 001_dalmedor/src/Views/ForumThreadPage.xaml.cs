@@ -72,15 +72,15 @@ namespace dalmedor.Views
             BindingContext = new ForumThreadViewModel(ThreadId);
         }
 
-        private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        private async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             NoInternetAvailable = (e.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
             if (!NoInternetAvailable)
             {
-                // Blocks the thread that raised the event for 5 seconds before the view model is
-                // rebuilt. Any UI work queued on that thread waits as well.
-                System.Threading.Thread.Sleep(5000);
+                // Waits 5 seconds before the view model is rebuilt, without blocking the thread
+                // that raised the event.
+                await Task.Delay(5000);
                 // A new view model reloads the thread once the connection is back. Only the
                 // regained state triggers it; losing the connection just disables the view.
                 SetBindingContext();
@@ -103,8 +103,16 @@ namespace dalmedor.Views
             // Cleared after the check so only the single OnAppearing that follows a photo pick is
             // spared the reset.
             IsCameraActive = false;
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }
         void SetInternetVisibilty(bool unvailable)
         {
