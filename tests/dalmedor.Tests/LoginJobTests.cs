@@ -1,6 +1,7 @@
 // Logging in as a new user does: with no stored person the app shows LoginPage; the e-mail typed
 // there makes the server "mail" a code, which is typed on LoginCodePage box by box. The right code
-// stores the person and opens AppShell; a wrong one shows the "Fel kod" alert and stores nothing.
+// stores the person and opens AppShell; a wrong one shows the "Fel kod" alert and stores nothing,
+// and the right code pasted after it still logs in.
 using System.IO;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -61,15 +62,21 @@ namespace dalmedor.Tests
         }
 
         [Fact]
-        public async Task AWrongCodeShowsAnAlertAndStoresNoPerson()
+        public async Task AWrongCodeShowsAnAlertAndStoresNoPerson_ThenTheRightCodePastedLogsIn()
         {
-            var (_, page) = await AskForCode();
+            var (phone, page) = await AskForCode();
+            var code = api.MailedCode(Email);
 
-            await TypeCode(page, (api.MailedCode(Email) + 1) % 1_000_000);
+            // The wrong code ends in the same digit as the right one.
+            await TypeCode(page, (code + 10) % 1_000_000);
 
             (await Ui.Dialog("Fel kod")).Answer("OK");
             Assert.Same(page, await Ui.Run(() => Application.Current.MainPage));
             Assert.Null(Preferences.Get("User", null));
+
+            // A pasted code lands whole in the first box.
+            await Ui.Run(() => page.FindByName<Entry>("Digit_0").Text = code.ToString("D6"));
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
         }
     }
 }

@@ -92,6 +92,13 @@ namespace dalmedor.Views
                     Digit_3.Text = digits[3];
                     Digit_4.Text = digits[4];
                     Digit_5.Text = digits[5];
+                    // The last box raises no change event when it already held the same digit.
+                    if (isPasted)
+                    {
+                        isPasted = false;
+                        if (IsCodeCompleted())
+                            CheckCode();
+                    }
                     return;
                 }
 
