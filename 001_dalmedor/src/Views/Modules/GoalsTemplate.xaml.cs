@@ -221,7 +221,7 @@ namespace dalmedor.Views.Modules
                 errorMessage += "\nSport(er) saknas\n";
                 this.editSelectedSports.BackgroundColor = Color.MistyRose;
             }
-            else if (editedGoal.Sports.Length > 4)
+            else if (editedGoal.Sports.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Length > 4)
             {
                 errorMessage += "\nMax antal valbara sporter är 4\n";
                 this.editSelectedSports.BackgroundColor = Color.MistyRose;
@@ -314,7 +314,7 @@ namespace dalmedor.Views.Modules
 
                     // Official goals send navigation back to the goals route with pos=1, which
                     // resets the slider through the Pos property.
-                    await Shell.Current.GoToAsync("//goals&pos=1");
+                    await Shell.Current.GoToAsync("//goals?pos=1");
                 }
 
                 ((GoalsViewModel)this.BindingContext).ForceGetGoals();
