@@ -275,7 +275,7 @@ namespace dalmedor.Views
             };
             loadingIndicator.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReady", converter: notBool) { FallbackValue = false });
 
-            var indicatorScale = new OnPlatform<double>();
+            var indicatorScale = new OnPlatform<double> { Default = 1 };
             indicatorScale.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = 1.5 });
             loadingIndicator.Scale = indicatorScale;
 
