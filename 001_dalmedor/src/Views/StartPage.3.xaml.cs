@@ -22,8 +22,8 @@ public partial class StartPage : ContentPage
     {
         if (InternetTestOK())
         {
-            // CommentInput.Text must not be null here, or Trim throws.
-            string text = CommentInput.Text.Trim();
+            // A null CommentInput.Text is treated as empty before trimming.
+            string text = (CommentInput.Text ?? string.Empty).Trim();
             FeedItem feedItem = (FeedItem)SendCommentButton.CommandParameter;
 
             if (await ApiService.AddCommentAsync(DalmedorUserId, feedItem.ItemId, (int)feedItem.ItemType, text))
