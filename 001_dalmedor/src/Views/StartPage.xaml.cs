@@ -93,7 +93,7 @@ namespace dalmedor.Views
          internal StartPage root;
       }
 
-      private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+      private async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
       {
          // Any access level other than full Internet, including local or constrained access,
          // counts as offline here.
@@ -101,9 +101,9 @@ namespace dalmedor.Views
          SetInternetVisibilty(NoInternetAvailable);
          if (!NoInternetAvailable)
          {
-            // This handler blocks its calling thread for two seconds before rebuilding the view
-            // model, so the new view model starts loading only after that pause.
-            System.Threading.Thread.Sleep(2000);
+            // This handler waits two seconds, without blocking its calling thread, before
+            // rebuilding the view model, so the new view model starts loading only after that pause.
+            await Task.Delay(2000);
             SetBindingContext();
          }
       }
