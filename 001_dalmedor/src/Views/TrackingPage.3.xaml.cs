@@ -56,7 +56,7 @@ namespace dalmedor.Views
                     while (location.Accuracy > this.MIN_REQUIRED_ACCURACY && attempts++ < 30)
                     {
                         await Task.Delay(1000);
-                        location = await Geolocation.GetLocationAsync();
+                        location = await Geolocation.GetLocationAsync(request, this.cts.Token);
                     }
 
                     // The loop also ends when attempts run out, so the accuracy is checked again
