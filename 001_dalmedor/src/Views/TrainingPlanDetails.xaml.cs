@@ -129,14 +129,14 @@ namespace dalmedor.Views
             switch (choice)
             {
                case "Logga med GPS":
+                    // Closes details the same way the close handler does, then opens the log page.
+                    await Shell.Current.GoToAsync($"..{(Week > 0 ? $"?week={Week}&planId={PlanId}" : "")}");
                     await Shell.Current.GoToAsync($"GpsPage?peId={pe.Id}");
-                    // Passing null sender and args works because the close handler reads neither.
-                    OnCloseClicked(null, null);
                     break;
 
                 case "Registrera manuellt":
+                    await Shell.Current.GoToAsync($"..{(Week > 0 ? $"?week={Week}&planId={PlanId}" : "")}");
                     await Shell.Current.GoToAsync($"{nameof(WorkoutEditPage)}?workoutId=0&peId={pe.Id}");
-                    OnCloseClicked(null, null);
                     break;
             }
         }
