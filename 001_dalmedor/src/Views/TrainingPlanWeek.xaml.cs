@@ -13,14 +13,22 @@ namespace dalmedor.Views
     public partial class TrainingPlanWeek : ContentPage
     {
 		int week;
-		public int Week { get; set; }
+		int? planId;
+		public int Week {
+			get => week;
+			set {
+				week = value;
+				if (planId.HasValue)
+					SetBindingContext(planId.Value, week);
+			}
+		}
 
 		/// <summary>
 		/// Shell applies query properties in no fixed order, so if "planId" arrives before "week",
-		/// Week is still 0 and the non-personal view model is built.
+		/// Week is still 0 and the non-personal view model is built until "week" arrives and rebuilds it.
 		/// </summary>
 		public int PlanId {
-			set { SetBindingContext(value, Week); }
+			set { planId = value; SetBindingContext(value, Week); }
 		}
 
 		public TrainingPlanWeek()
