@@ -17,13 +17,15 @@ namespace dalmedor.Views
         {
             if (await ApiService.AddCommentAsync(DalmedorUserId, ThisItemId, ThisItemType, CommentInput.Text))
             {
-                // Spinner is cleared only on success; the failure branch leaves it as it was.
+                // Spinner is cleared on success here and on failure in the else branch.
                 SpinnerText.Text = "";
                 SpinnerOverlay.IsVisible = false;
                 ShowConfirmation("\uF058", Color.Green, "Kommentaren har sparats", 2);
             }
             else
             {
+                SpinnerText.Text = "";
+                SpinnerOverlay.IsVisible = false;
                 await Application.Current.MainPage.DisplayAlert("Kunde inte spara kommentaren", null, "OK");
             }
         }
@@ -62,9 +64,8 @@ namespace dalmedor.Views
             int workoutId = (int)((SwipeItemView)sender).CommandParameter;
             bool alreadyLiked = false;
 
-            // Blocks the UI thread until the workout is fetched, so the page stays unresponsive
-            // for the whole request.
-            Workout workout = Task.Run(() => ApiService.GetWorkoutAsync(workoutId)).Result;
+            // Fetches the workout without blocking the UI thread.
+            Workout workout = await ApiService.GetWorkoutAsync(workoutId);
             // A returned workout with a different id ends the handler with no message to the user.
             if (workout.WorkoutId != workoutId)
                 return;
