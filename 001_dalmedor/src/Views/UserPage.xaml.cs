@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.StyleSheets;
@@ -24,6 +24,7 @@ namespace dalmedor.Views
         bool  NoInternetAvailable { get; set; }
 
         bool isInfoOpen;
+        bool listensToConnectivity;
         /// <summary>
         /// Set by Shell from the "userId" query value. Setting it loads the user, rebuilds the
         /// binding context and subscribes to connectivity changes.
@@ -54,21 +55,22 @@ namespace dalmedor.Views
             this.BindingContext = new UserViewModel(userId);
 
             NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);
+            listensToConnectivity = true;
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             SetInternetVisibilty(NoInternetAvailable);
         }
 
-        void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             NoInternetAvailable = (e.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
 
             if (!NoInternetAvailable)
             {
-                // Handlers added by LoadUser are never removed, so each call adds one more; a
-                // reconnect then runs this body once per call. The 5-second sleep blocks the
-                // thread that raised the event, and the view model is rebuilt only after it.
-                Thread.Sleep(5000);
+                // The handler is attached at most once while the page is shown. The view model is
+                // rebuilt after 5 seconds, without blocking the thread that raised the event.
+                await Task.Delay(5000);
                 BindingContext = new UserViewModel(UserId);
             }
         }
@@ -81,6 +83,17 @@ namespace dalmedor.Views
             // page was on top may not have updated the banner.
             NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);
             SetInternetVisibilty(NoInternetAvailable);
+            if (listensToConnectivity)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         }
         void SetInternetVisibilty(bool unvailable)
         {
