@@ -14,7 +14,7 @@ using Xamarin.Forms.Xaml;
 
 namespace dalmedor.Views
 {
-    [QueryProperty(nameof(_workoutId), "workoutId")]
+    [QueryProperty(nameof(WorkoutId), "workoutId")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WorkoutDisplayPage : ContentPage
     {
@@ -82,22 +82,32 @@ namespace dalmedor.Views
         public async void EditImageClicked(object sender, EventArgs args)
         {
             Stream fileStream = await ImageSelector.FileStreamFromCameraOrGallery();
+            byte[] imageBytes;
+            using (var memoryStream = new MemoryStream())
+            {
+                await fileStream.CopyToAsync(memoryStream);
+                imageBytes = memoryStream.ToArray();
+            }
 
-            WorkoutImageView.Source = ImageSource.FromStream(() => fileStream);
+            WorkoutImageView.Source = ImageSource.FromStream(() => new MemoryStream(imageBytes));
             WorkoutImageView.Aspect = Aspect.AspectFill;
             WorkoutImageView.Source.Timeout = TimeSpan.FromSeconds(6);
 
-            API.UpdateWorkoutImage(_workoutId, fileStream);
+            API.UpdateWorkoutImage(_workoutId, new MemoryStream(imageBytes));
         }
 
 
         public async void ShowUser(object sender, EventArgs args)
         {
-            // Navigation happens only when the tapped element's binding context is a Workout; any
-            // other sender is ignored.
+            // Navigation uses the workout's owner when the tapped element's binding context is a
+            // Workout, otherwise the tap's command parameter; any other sender is ignored.
             if ((sender as BindableObject)?.BindingContext is Workout workout)
             {
                 await Shell.Current.GoToAsync($"{nameof(OtherUserProfilePage)}?userId={workout.UserId}");
+            }
+            else if (args is TappedEventArgs tapped && tapped.Parameter != null)
+            {
+                await Shell.Current.GoToAsync($"{nameof(OtherUserProfilePage)}?userId={tapped.Parameter}");
             }
         }
 
