@@ -17,9 +17,9 @@ namespace dalmedor.Views
 
             // The view model must exist before _workoutId is read or written, because both
             // accessors cast BindingContext to WorkoutDisplayViewModel.
-            BindingContext = new WorkoutDisplayViewModel (Navigation, ToolbarItems, workoutId: _workoutId);
+            BindingContext = new WorkoutDisplayViewModel (Navigation, ToolbarItems, workoutId: null);
 
-            if (String.IsNullOrEmpty (_workoutId.ToString ())) {
+            if (String.IsNullOrEmpty (_workoutId)) {
                 OpenPopUp ();
             }
         }
