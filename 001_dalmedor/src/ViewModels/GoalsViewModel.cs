@@ -146,7 +146,7 @@ namespace dalmedor.ViewModels
                     goals = goals.FindAll(o => o.DateTo.Date < DateTime.Today);
                     // Completed goals are ordered newest end date first, so year headers come out
                     // in descending years.
-                    goals.Sort((a, b) => a.DateTo < b.DateTo ? 1 : -1);
+                    goals.Sort((a, b) => b.DateTo.CompareTo(a.DateTo));
                     break;
 
                 case 2: // Future
