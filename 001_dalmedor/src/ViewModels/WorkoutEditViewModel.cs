@@ -736,11 +736,11 @@ namespace dalmedor.ViewModels {
             }
         }
 
-        private void AddImage() {
+        private async void AddImage() {
             try {
-                // The picker runs on the main thread, and the try/catch here does not catch errors
-                // that happen inside the async lambda.
-                Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(async () => {
+                // The picker runs on the main thread and is awaited, so errors that happen inside
+                // the async lambda reach this try/catch.
+                await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () => {
                     var photo = await Xamarin.Essentials.MediaPicker.PickPhotoAsync();
                     await LoadPhotoAsync(photo);
                 });
