@@ -416,26 +416,33 @@ namespace dalmedor.Views
         }
         async void OnUploadImageClick(object sender, EventArgs e)
         {
-            if (MediaPicker.IsCaptureSupported)
+            try
             {
-                var action = await DisplayActionSheet ("Lägg till bild", "Avbryt", null, "Ta ett foto", "Välj från bildgalleriet");
-                if (action == "Ta ett foto")
+                if (MediaPicker.IsCaptureSupported)
                 {
-                    // Set before the picker opens so the OnAppearing that fires on return does not
-                    // reset the editor.
-                    IsCameraActive = true;
-                    LoadPhotoAsync(await MediaPicker.CapturePhotoAsync());
+                    var action = await DisplayActionSheet ("Lägg till bild", "Avbryt", null, "Ta ett foto", "Välj från bildgalleriet");
+                    if (action == "Ta ett foto")
+                    {
+                        // Set before the picker opens so the OnAppearing that fires on return does not
+                        // reset the editor.
+                        IsCameraActive = true;
+                        LoadPhotoAsync(await MediaPicker.CapturePhotoAsync());
+                    }
+                    else if (action == "Välj från bildgalleriet")
+                    {
+                        IsCameraActive = true;
+                        LoadPhotoAsync(await MediaPicker.PickPhotoAsync());
+                    }
                 }
-                else if (action == "Välj från bildgalleriet")
+                else
                 {
                     IsCameraActive = true;
                     LoadPhotoAsync(await MediaPicker.PickPhotoAsync());
                 }
             }
-            else
+            catch (Exception)
             {
-                IsCameraActive = true;
-                LoadPhotoAsync(await MediaPicker.PickPhotoAsync());
+                // Permission exceptions (and other) are normal and not a bug in Xamarin.Essentials
             }
         }
         private async Task LoadPhotoAsync(FileResult photo)
