@@ -356,7 +356,7 @@ namespace dalmedor.Views
             };
             loadingIndicator.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReady", converter: (IValueConverter)Resources["notBool"]) { FallbackValue = "False" });
 
-            var indicatorScale = new OnPlatform<double>();
+            var indicatorScale = new OnPlatform<double> { Default = 1 };
             indicatorScale.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = "1.5" });
             loadingIndicator.Scale = indicatorScale;
             grid.Children.Add(loadingIndicator);

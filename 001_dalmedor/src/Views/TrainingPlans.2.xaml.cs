@@ -305,7 +305,7 @@ namespace dalmedor.Views
 			};
 			Grid.SetRow(loadingIndicator, 1);
 			loadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsLoading");
-			var indicatorScale = new OnPlatform<double>();
+			var indicatorScale = new OnPlatform<double> { Default = 1 };
 			indicatorScale.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = "1.5" });
 			loadingIndicator.Scale = indicatorScale;
 			root.Children.Add(loadingIndicator);
