@@ -1,5 +1,5 @@
 // DalmedorServer: stands in for the Dalmedor web API, with exactly the endpoints that the app's
-// ApiService (001_dalmedor/src/Services/ApiService.cs) calls. State lives in memory (Store),
+// ApiService (dalmedor/src/Services/ApiService.cs) calls. State lives in memory (Store),
 // loaded at start from a JSON data file: --data <path>, default data.json beside the binary.
 // The login code that the real server would mail is printed on the console (the mail service
 // stand-in). Calls that act for "me" take the person from the token given at login
