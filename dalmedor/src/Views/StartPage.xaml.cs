@@ -37,7 +37,7 @@ namespace dalmedor.Views
          DalmedorUserId = person.DalmedorId;
 
          InitializeComponent();
-         // The lists' rows come from the templates in StartPage.4/.5/.7/.8.
+         // The lists' rows come from the templates in StartPage.News/.GoalRow/.CommentRow/.RaceResults.
          newsCarousel.ItemTemplate = new DataTemplate(new NewsTemplate { root = this }.LoadDataTemplate);
          BindableLayout.SetItemTemplate(GoalsCollection, new DataTemplate(new fm { root = this }.LoadDataTemplate));
          BindableLayout.SetItemTemplate(ResultsCollection, new DataTemplate(new fq { root = this }.LoadDataTemplate));
