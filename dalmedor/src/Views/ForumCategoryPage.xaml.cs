@@ -57,8 +57,8 @@ namespace dalmedor.Views
             forumSettings = CacheService.GetForumSettings(); // Load settings
 
             InitializeComponent();
-            // The thread rows come from the hand-written template in ForumCategoryPage.xaml.g.cs.
-            Forum.ItemTemplate = new DataTemplate(new bx { root = this }.LoadDataTemplate);
+            // The thread rows come from the hand-written template in ForumCategoryPage.ThreadRow.xaml.cs.
+            Forum.ItemTemplate = new DataTemplate(new ThreadTemplate { root = this }.LoadDataTemplate);
             IsSettingsVisible = false;
 
             swipeViews = new List<SwipeView>();
@@ -70,7 +70,7 @@ namespace dalmedor.Views
             SetInternetVisibilty(NoInternetAvailable);
         }
 
-        private sealed partial class bx
+        private sealed partial class ThreadTemplate
         {
             internal ForumCategoryPage root;
         }

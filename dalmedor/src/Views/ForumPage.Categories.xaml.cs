@@ -4,7 +4,7 @@ namespace dalmedor.Views {
     
     public partial class ForumPage : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class cs {
+        private sealed partial class CategoryTemplate {
             internal ForumPage root;
 
             /// <summary>
@@ -59,7 +59,7 @@ namespace dalmedor.Views {
                 threads.SetBinding(BindableLayout.ItemsSourceProperty, "Threads");
                 // The thread template shares the same page reference so its rows can reach page
                 // handlers too.
-                var threadTemplate = new ct {
+                var threadTemplate = new ThreadTemplate {
                     root = root
                 };
                 BindableLayout.SetItemTemplate(threads, new DataTemplate(threadTemplate.LoadDataTemplate));
@@ -88,7 +88,7 @@ namespace dalmedor.Views {
                 return Application.Current.Resources[key];
             }
 
-            internal sealed partial class ct {
+            internal sealed partial class ThreadTemplate {
                 internal ForumPage root;
                 internal object LoadDataTemplate() => root.LoadThreadTemplate();
             }

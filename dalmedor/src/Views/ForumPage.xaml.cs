@@ -54,7 +54,7 @@ namespace dalmedor.Views
 			forumSettings = CacheService.GetForumSettings();
 
 			InitializeComponent();
-			Categories.ItemTemplate = new DataTemplate(new cs { root = this }.LoadDataTemplate);
+			Categories.ItemTemplate = new DataTemplate(new CategoryTemplate { root = this }.LoadDataTemplate);
 
 			// Pos is the selected tab: 0 is latest threads, 1 is my threads, 2 is categories. The
 			// slider moves 100 units per tab, so Pos 2 puts it at 200.

@@ -7,7 +7,7 @@ namespace dalmedor.Views
 {
     public partial class ForumThreadPage : ContentPage
     {
-        private sealed partial class dp
+        private sealed partial class PostTemplate
         {
             /// <summary>
             /// Builds one post row in code; every binding path is resolved against the post item

@@ -51,14 +51,14 @@ namespace dalmedor.Views
 
             ForumSettings = CacheService.GetForumSettings();
             InitializeComponent();
-            Posts.ItemTemplate = new DataTemplate(new dp { root = this }.LoadDataTemplate);
+            Posts.ItemTemplate = new DataTemplate(new PostTemplate { root = this }.LoadDataTemplate);
             // The offline state is set here and refreshed on every appearance and connectivity
             // change. InternetTestOK reads it to block network actions.
             NoInternetAvailable = (Connectivity.NetworkAccess != NetworkAccess.Internet);
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             SetInternetVisibilty(NoInternetAvailable);
         }
-        private sealed partial class dp
+        private sealed partial class PostTemplate
         {
             internal ForumThreadPage root;
         }

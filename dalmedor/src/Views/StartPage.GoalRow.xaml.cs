@@ -4,7 +4,7 @@ namespace dalmedor.Views
 
     public partial class StartPage
     {
-        private sealed partial class fm
+        private sealed partial class GoalTemplate
         {
             /// <summary>
             /// Builds one goal row; every value comes from bindings on the row's binding context,

@@ -4,7 +4,7 @@ namespace dalmedor.Views
 {
 	public partial class StartPage : ContentPage
 	{
-		private sealed partial class fq
+		private sealed partial class RaceResultTemplate
 		{
 			internal object LoadDataTemplate()
 			{

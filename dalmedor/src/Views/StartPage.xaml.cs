@@ -39,8 +39,8 @@ namespace dalmedor.Views
          InitializeComponent();
          // The lists' rows come from the templates in StartPage.News/.GoalRow/.CommentRow/.RaceResults.
          newsCarousel.ItemTemplate = new DataTemplate(new NewsTemplate { root = this }.LoadDataTemplate);
-         BindableLayout.SetItemTemplate(GoalsCollection, new DataTemplate(new fm { root = this }.LoadDataTemplate));
-         BindableLayout.SetItemTemplate(ResultsCollection, new DataTemplate(new fq { root = this }.LoadDataTemplate));
+         BindableLayout.SetItemTemplate(GoalsCollection, new DataTemplate(new GoalTemplate { root = this }.LoadDataTemplate));
+         BindableLayout.SetItemTemplate(ResultsCollection, new DataTemplate(new RaceResultTemplate { root = this }.LoadDataTemplate));
          Resources["commentTemplate"] = CreateCommentTemplate();
 
          // A DalmedorId of 0 forces the races tab (Pos 2) and hides the tab slider, so such a user
@@ -83,12 +83,12 @@ namespace dalmedor.Views
          internal StartPage root;
       }
 
-      private sealed partial class fm
+      private sealed partial class GoalTemplate
       {
          internal StartPage root;
       }
 
-      private sealed partial class fq
+      private sealed partial class RaceResultTemplate
       {
          internal StartPage root;
       }

@@ -7,7 +7,7 @@ namespace dalmedor.Views
 {
     public partial class ForumCategoryPage : ContentPage
     {
-        private sealed partial class bx
+        private sealed partial class ThreadTemplate
         {
             internal object LoadDataTemplate()
             {
