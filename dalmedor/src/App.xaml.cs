@@ -65,8 +65,7 @@ namespace dalmedor
             // shell.
             if (CacheService.GetPerson() == null)
             {
-                var login = new LoginPage();
-                MainPage = login;
+                MainPage = new LoginPage();
             }
             else
             {

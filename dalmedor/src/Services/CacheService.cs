@@ -63,7 +63,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("User", "");
             if (!string.IsNullOrWhiteSpace(json))
             {
-                return (Person)JsonConvert.DeserializeObject<Person>(json);
+                return JsonConvert.DeserializeObject<Person>(json);
             }
             return null;
         }
@@ -87,7 +87,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("Jogger", "");
             if (!string.IsNullOrWhiteSpace(json))
             {
-                return (DalmedorUser)JsonConvert.DeserializeObject<DalmedorUser>(json);
+                return JsonConvert.DeserializeObject<DalmedorUser>(json);
             }
             // An id of zero or below means no known user, so no request is made.
             int userId = Person.GetUserDalmedorId();
@@ -123,7 +123,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("Registration", "");
             if (!string.IsNullOrWhiteSpace(json))
             {
-                var registration = (Registration)JsonConvert.DeserializeObject<Registration>(json);
+                var registration = JsonConvert.DeserializeObject<Registration>(json);
                 // If no registration with the same Id comes back, the stale cached copy is still
                 // returned.
                 if (registration.ExternalRaceId == null || registration.RaceDates == null || registration.RaceDates.Count != 3)
@@ -217,7 +217,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("Result", "");
             if (!string.IsNullOrWhiteSpace(json))
             {
-                var result=(Result)JsonConvert.DeserializeObject<Result>(json);
+                var result=JsonConvert.DeserializeObject<Result>(json);
                 if (result!=null)
                 {
                 return result;
@@ -246,7 +246,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("PreliminaryResult", "");
             if (!string.IsNullOrWhiteSpace(json))
             {
-                return (Result)JsonConvert.DeserializeObject<Result>(json);
+                return JsonConvert.DeserializeObject<Result>(json);
             }
             return null;
         }
@@ -330,7 +330,7 @@ namespace dalmedor.Services
             string json = Preferences.Get("ForumSettings", string.Empty);
             if (!string.IsNullOrWhiteSpace(json))
             {
-                return (ForumSettings)JsonConvert.DeserializeObject<ForumSettings>(json);
+                return JsonConvert.DeserializeObject<ForumSettings>(json);
             }
             return new ForumSettings();
         }

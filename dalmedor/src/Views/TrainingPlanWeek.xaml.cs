@@ -44,12 +44,10 @@ namespace dalmedor.Views
 		{
 			if (week == 0)
 			{
-				var womenPeakViewModel = new TrainingPlanWeekViewModel(planId, week);
-				BindingContext = womenPeakViewModel;
+				BindingContext = new TrainingPlanWeekViewModel(planId, week);
 			}
 			else {
-				var womenPeakViewModel = new PersonalTrainingPlanWeekViewModel(planId, week);
-				BindingContext = womenPeakViewModel;
+				BindingContext = new PersonalTrainingPlanWeekViewModel(planId, week);
 			}
 		}
 		async void TrainingPlanDetailsClicked(object sender, EventArgs e)
