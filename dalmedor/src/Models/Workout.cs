@@ -83,8 +83,8 @@ namespace dalmedor.Models
         /// <returns>New workout.</returns>
         public static Workout GetNew(int userId)
         {
-            // Reads the cached selection collection; the 1440 is passed through to the cache.
-            var collection = CacheService.GetSelectionCollection(userId, 1440);                
+            // Reads the cached selection collection, at most a day old (the cache's default).
+            var collection = CacheService.GetSelectionCollection(userId);                
             var storedSport = Preferences.Get ("lastUsedSport", 1);
             var storedType = Preferences.Get("lastUsedType", -1);
             // The stored type index goes through the same sport mapping as the sport. An unset

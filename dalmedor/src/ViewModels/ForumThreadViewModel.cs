@@ -82,8 +82,8 @@ namespace dalmedor.ViewModels
             // give 28/38*19 = 14.
             TitleFontSize = Math.Max(14d, Math.Min(19d, 28d / (Thread.Title?.Length ?? 1) * 19d));
 
-            // 24 * 60 = 1440 is passed as the cache age limit for category names.
-            CategoryNames = await CacheService.GetForumCategoriesAsync(24 * 60);
+            // Category names are taken from the cache while under a day old (its default).
+            CategoryNames = await CacheService.GetForumCategoriesAsync();
             // A race name takes priority over the category name.
             if (Thread.RaceId > 0 && !String.IsNullOrWhiteSpace(Thread.RaceName))
                 Thread.CategoryName = Thread.RaceName;

@@ -137,9 +137,9 @@ namespace dalmedor.ViewModels
 
         private async void GetCategoryNames()
         {
-            // Argument 1440 is passed as the cache lifetime; the feed loaders pass 0 to force a
+            // The cache's default lifetime of a day applies; the feed loaders pass 0 to force a
             // reload when an unknown category id turns up.
-            CategoryNames = await CacheService.GetForumCategoriesAsync(1440);
+            CategoryNames = await CacheService.GetForumCategoriesAsync();
         }
 
 
