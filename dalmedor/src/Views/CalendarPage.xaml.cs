@@ -6,6 +6,7 @@ using dalmedor.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -71,16 +72,7 @@ namespace dalmedor.Views
 
     private async void ReloadPlans()
     {
-        int progId = 0;
-        List<PersonalTrainingPlan> myProgs = await ApiService.GetMyTrainingPlansAsync();
-        foreach (PersonalTrainingPlan ptp in myProgs)
-        {
-            if (ptp.FirstDay != null && ptp.FirstDay.Value.Date <= DateTime.Today.AddDays(7)
-                && ptp.LastDay != null && ptp.LastDay.Value.Date >= DateTime.Today.AddDays(-28))
-            {
-                progId = ptp.Id;
-            }
-        }
+        int progId = await FindCurrentPlanId();
         if (CalendarType == 2) this.BindingContext = new PersonalTrainingPlanWeekViewModel(progId, 0);
     }
 
@@ -210,36 +202,39 @@ namespace dalmedor.Views
         }
         else
         {
-            int progId = 0;
-            List<PersonalTrainingPlan> myProgs;
-            if (NoInternetAvailable)
-            {
-                myProgs = new List<PersonalTrainingPlan>();
-            }
-            else
-            {
-                myProgs = await ApiService.GetMyTrainingPlansAsync();
-            }
-
-
-            foreach (PersonalTrainingPlan ptp in myProgs)
-            {
-                // Only plans that start no later than 7 days from today and end no earlier than 28
-                // days ago count. If several match, the last one in the list wins; if none match,
-                // or the list is empty while offline, progId stays 0.
-                if (ptp.FirstDay != null && ptp.FirstDay.Value.Date <= DateTime.Today.AddDays(7))
-                {
-                    if (ptp.LastDay != null && ptp.LastDay.Value.Date >= DateTime.Today.AddDays(-28))
-                    {
-                        progId = ptp.Id;
-                    }
-                }
-            }
-
-            this.BindingContext = new PersonalTrainingPlanWeekViewModel(progId, 0);
-
+            this.BindingContext = new PersonalTrainingPlanWeekViewModel(await FindCurrentPlanId(), 0);
         }
 
+    }
+
+    private async Task<int> FindCurrentPlanId()
+    {
+        int progId = 0;
+        List<PersonalTrainingPlan> myProgs;
+        if (NoInternetAvailable)
+        {
+            myProgs = new List<PersonalTrainingPlan>();
+        }
+        else
+        {
+            myProgs = await ApiService.GetMyTrainingPlansAsync();
+        }
+
+        foreach (PersonalTrainingPlan ptp in myProgs)
+        {
+            // Only plans that start no later than 7 days from today and end no earlier than 28
+            // days ago count. If several match, the last one in the list wins; if none match,
+            // or the list is empty while offline, progId stays 0.
+            if (ptp.FirstDay != null && ptp.FirstDay.Value.Date <= DateTime.Today.AddDays(7))
+            {
+                if (ptp.LastDay != null && ptp.LastDay.Value.Date >= DateTime.Today.AddDays(-28))
+                {
+                    progId = ptp.Id;
+                }
+            }
+        }
+
+        return progId;
     }
 
     public void OnTotalsToggle(object sender, EventArgs e)
