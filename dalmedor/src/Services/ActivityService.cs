@@ -14,6 +14,8 @@ namespace dalmedor.Services
 
         }
 
+        private long TimeZoneOffsetTics = DateTime.Now.Ticks - DateTime.UtcNow.Ticks;
+
         public Activity Activity { get; set; }
 
         public Result GetResult(Person person, Registration registration, double targetMeters, int targetSeconds, double stopMeters = 0, double stopSeconds = 0)
@@ -223,9 +225,10 @@ namespace dalmedor.Services
                     return 0;
                 }
 
-                // The previous fix's timestamp is subtracted from the last fix's timestamp; both
-                // carry their offsets, so the difference is absolute time.
-                double seconds = (finish.Timestamp - start.Timestamp).TotalSeconds;
+                // Activity.Add shifted the previous fix's timestamp by the offset between local and
+                // UTC time; the new fix is shifted by the same offset, so the difference is the time
+                // between the fixes.
+                double seconds = (finish.Timestamp.AddTicks(TimeZoneOffsetTics) - start.Timestamp).TotalSeconds;
                 double meters = Location.CalculateDistance(start, finish, DistanceUnits.Kilometers) * 1000;
 
                 metersPerSecond = meters / seconds;
