@@ -1,7 +1,7 @@
 // Logging in as a new user does: with no stored person the app shows LoginPage; the e-mail typed
 // there makes the server "mail" a code, which is typed on LoginCodePage box by box. The right code
 // stores the person and opens AppShell; a wrong one shows the "Fel kod" alert and stores nothing,
-// and the right code pasted after it still logs in.
+// and the right code pasted after it still logs in, checked once.
 using System.IO;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -10,6 +10,7 @@ using dalmedor.Views;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace dalmedor.Tests
@@ -77,6 +78,8 @@ namespace dalmedor.Tests
             // A pasted code lands whole in the first box.
             await Ui.Run(() => page.FindByName<Entry>("Digit_0").Text = code.ToString("D6"));
             await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            // It is checked once: the used code gives no "Fel kod" over the start page.
+            Assert.DoesNotContain(Dialogs.Open, d => d.Title == "Fel kod");
         }
     }
 }

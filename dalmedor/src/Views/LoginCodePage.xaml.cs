@@ -79,8 +79,9 @@ namespace dalmedor.Views
                 if (entry.ClassId == "Digit_0" && entry.Text.Length == 6)
                 {
                     // Setting each box's text below raises TextChanged again. This flag keeps
-                    // those events from checking the code early. The Digit_5 case clears it, so a
-                    // paste is checked exactly once, when the last box is filled.
+                    // those events from checking the code early. Digit_0's own text is set only
+                    // after this handler returns, so its event comes last: the Digit_0 case clears
+                    // the flag, and a paste is checked exactly once.
                     isPasted = true;
                     for (var i = 0; i < 6; i++)
                     {
@@ -92,13 +93,6 @@ namespace dalmedor.Views
                     Digit_3.Text = digits[3];
                     Digit_4.Text = digits[4];
                     Digit_5.Text = digits[5];
-                    // The last box raises no change event when it already held the same digit.
-                    if (isPasted)
-                    {
-                        isPasted = false;
-                        if (IsCodeCompleted())
-                            CheckCode();
-                    }
                     return;
                 }
 
@@ -109,6 +103,7 @@ namespace dalmedor.Views
                     switch (entry.ClassId)
                     {
                         case "Digit_0":
+                            isPasted = false;
                             digits[0] = entry.Text;
                             if (string.IsNullOrWhiteSpace(Digit_1.Text))
                                 Digit_1.Focus();
@@ -139,13 +134,12 @@ namespace dalmedor.Views
                             break;
 
                         case "Digit_5":
-                            isPasted = false;
                             digits[5] = entry.Text;
                             Digit_5.Unfocus();
                             break;
                     }
 
-                    // A pasted code is checked only once the Digit_5 event has cleared the flag.
+                    // A pasted code is checked only once the Digit_0 event has cleared the flag.
                     if (IsCodeCompleted() && !isPasted)
                     {
                         CheckCode();
