@@ -1,11 +1,13 @@
 // Forum tab as a member uses it: the threads come from the server, a row shows its last post's
 // picture, and a post written in an opened thread (the "Nytt inlägg" button, typed, sent) is stored
-// by the server.
+// by the server. A category newer than the cached names opens with its name.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using AndroidHost;
+using dalmedor.Services;
 using dalmedor.Tags;
 using dalmedor.ViewModels;
 using dalmedor.Views;
@@ -72,6 +74,21 @@ namespace dalmedor.Tests
                 store.Remove("threadReads", r => Store.Int(r, "UserId") == 21);
                 store.Find("forumPosts", 62).Remove("PostImage");
             }
+        }
+
+        [Fact]
+        public async Task ACategoryNewerThanTheCachedNamesOpensWithItsNameAndNoThreads()
+        {
+            api.LogIn("anna@test.se");
+            // The names were cached before category 2 came to the server, and it has no threads yet.
+            CacheService.SetForumCategories(new Dictionary<int, string> { [1] = "Allmänt" });
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync($"{nameof(ForumCategoryPage)}?id=2"));
+            var page = (ForumCategoryPage)await phone.WaitForPage(p => p is ForumCategoryPage, Ui.Timeout);
+
+            var category = await Ui.Until(() => page.BindingContext is ForumViewModel f && f.CategoryName == "Lopptips" ? f : null, "the category's name");
+            Assert.Empty(category.Threads);
         }
 
         [Fact]

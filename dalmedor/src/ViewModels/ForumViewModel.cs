@@ -386,9 +386,11 @@ namespace dalmedor.ViewModels
             }
 
             NoUnreadThreads = (Threads.Count == 0);
-            // Assumes the category id is in CategoryNames at this point; a category dropped above
-            // as unknown would make this indexer throw.
-            CategoryName = CategoryNames[categoryId];
+            if (!CategoryNames.ContainsKey(categoryId))
+            {
+                CategoryNames = await CacheService.GetForumCategoriesAsync(0);
+            }
+            CategoryName = CategoryNames.ContainsKey(categoryId) ? CategoryNames[categoryId] : "";
             OnPropertyChanged("NoUnreadThreads");
             OnPropertyChanged("CategoryName");
         }
