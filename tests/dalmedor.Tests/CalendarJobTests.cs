@@ -1,12 +1,15 @@
 // Calendar tab as a member uses it: the week's workouts and totals come from the server, and a
-// workout deleted from its row (after the confirmation alert) is gone from the server. Also Ui:
+// workout deleted from its row (after the confirmation alert) is gone from the server; a session of
+// the plan tab logged manually leaves the plan week shown. Also Ui:
 // runs code on the app's main thread and waits there for what the app shows.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using AndroidHost;
+using dalmedor.Services;
 using dalmedor.ViewModels;
 using dalmedor.Views;
 using DalmedorServer;
@@ -103,6 +106,43 @@ namespace dalmedor.Tests
             await Ui.Until(() => page.FindByName<Label>("ConfirmationText").Text == "Passet har raderats", "the deleted confirmation");
             lock (store)
                 Assert.Null(store.Find("workouts", workoutId, "WorkoutId"));
+        }
+
+        [Fact]
+        public async Task ASessionLoggedManuallyFromThePlanTabLeavesThePlanWeekShown()
+        {
+            var anna = api.LogIn("anna@test.se");
+            var plan = await ApiService.CreatePersonalTrainingPlanAsync(1, anna.Email, DateTime.Today);
+            var phone = Phone.Start(TextWriter.Null, keepRunningAfterCrash: true);
+            await phone.WaitForPage(p => p is StartPage, Ui.Timeout);
+            await Ui.RunAsync(() => Shell.Current.GoToAsync("//Calendar"));
+            var page = (CalendarPage)await phone.WaitForPage(p => p is CalendarPage, Ui.Timeout);
+            await Ui.Run(() => page.PlansTapped(null, EventArgs.Empty));
+            var week = await Ui.Until(() => page.BindingContext is PersonalTrainingPlanWeekViewModel w && w.IsReady ? w : null, "the plan week");
+
+            // Today's session row as the plan list makes it; its "…" button opens the menu.
+            await Ui.Run(() =>
+            {
+                var day = (View)page.FindByName<CollectionView>("PlanCalendar").ItemTemplate.CreateContent();
+                day.BindingContext = week.TrainingPlanDays[0];
+                var session = (View)Ui.Tree(day).OfType<CollectionView>().Single().ItemTemplate.CreateContent();
+                session.BindingContext = week.TrainingPlanDays[0].SubEntities[0];
+                Ui.Tree(session).OfType<Button>().Single(b => b.Text == "\uF141").SendClicked();
+            });
+            (await Ui.Dialog("Lugnt pass")).Answer("Registrera manuellt");
+            var edit = (WorkoutEditPage)await phone.WaitForPage(p => p is WorkoutEditPage, Ui.Timeout);
+            await Ui.Run(() => edit.Descendants().OfType<Button>().Single(b => b.Text == "Spara").SendClicked());
+
+            await phone.WaitForPage(p => p is CalendarPage, Ui.Timeout);
+            await Ui.Until(() => page.BindingContext is PersonalTrainingPlanWeekViewModel w && w != week && w.IsReady, "the plan week again");
+            var store = api.Server.Store;
+            lock (store)
+            {
+                // The other tests of the collection expect the server's data as it started.
+                store.Remove("workouts", w => Store.Int(w, "UserId") == anna.DalmedorId && Store.Str(w, "Name") == "Lugnt pass");
+                store.Remove("personalPlans", p => Store.Int(p, "Id") == plan.Id);
+                store.Remove("personalPlanDays", d => Store.Int(d, "PersonalTrainingPlanId") == plan.Id);
+            }
         }
     }
 }

@@ -89,7 +89,8 @@ namespace dalmedor.Views
         if (Preferences.Get("RefreshCalendar", false) && DalmedorUserId != 0 && CurrentDate.Year > 1900)
         {
             Preferences.Set("RefreshCalendar", false);
-            this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
+            if (CalendarType == 2) ReloadPlans();
+            else this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
         }
         SetInternetVisibilty(NoInternetAvailable);
         
