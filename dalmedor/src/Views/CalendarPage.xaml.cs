@@ -65,13 +65,18 @@ namespace dalmedor.Views
         {
             // On reconnect the data is reloaded, because the view model may have been built
             // without a connection.
-            if (CalendarType == 2) ReloadPlans();
-            else this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
+            ReloadData();
         }
     }
 
-    private async void ReloadPlans()
+    // Reloads the shown tab: the plan week on the plans tab, else the calendar.
+    private async void ReloadData()
     {
+        if (CalendarType != 2)
+        {
+            this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
+            return;
+        }
         int progId = await FindCurrentPlanId();
         if (CalendarType == 2) this.BindingContext = new PersonalTrainingPlanWeekViewModel(progId, 0);
     }
@@ -89,8 +94,7 @@ namespace dalmedor.Views
         if (Preferences.Get("RefreshCalendar", false) && DalmedorUserId != 0 && CurrentDate.Year > 1900)
         {
             Preferences.Set("RefreshCalendar", false);
-            if (CalendarType == 2) ReloadPlans();
-            else this.BindingContext = new CalendarViewModel(DalmedorUserId, CurrentDate, CalendarType);
+            ReloadData();
         }
         SetInternetVisibilty(NoInternetAvailable);
         
