@@ -335,20 +335,20 @@ namespace dalmedor.ViewModels
             ThreadFeedPosition += newItems.Count;
 
 
+            // If this is a new category - update the cache
+            if (!CategoryNames.ContainsKey(categoryId))
+            {
+                // Update the CategoryNames collection with the current category information
+                CategoryNames = await CacheService.GetForumCategoriesAsync(0);
+            }
+
             foreach (ForumThread newItem in newItems)
             {
-                // If this is a new thread with a new category - update the cache
+                // If it still doesn't exist, assume this is a protected category that the user doesn't have
+                // access to, so hide this item
                 if (!CategoryNames.ContainsKey(categoryId))
                 {
-                    // Update the CategoryNames collection with the current category information
-                    CategoryNames = await CacheService.GetForumCategoriesAsync(0);
-
-                    // If it still doesn't exist, assume this is a protected category that the user doesn't have
-                    // access to, so hide this item
-                    if (!CategoryNames.ContainsKey(categoryId))
-                    {
-                        continue;
-                    }
+                    continue;
                 }
 
                 if (newItem.RaceId > 0 && !string.IsNullOrWhiteSpace(newItem.RaceName))
@@ -386,10 +386,6 @@ namespace dalmedor.ViewModels
             }
 
             NoUnreadThreads = (Threads.Count == 0);
-            if (!CategoryNames.ContainsKey(categoryId))
-            {
-                CategoryNames = await CacheService.GetForumCategoriesAsync(0);
-            }
             CategoryName = CategoryNames.ContainsKey(categoryId) ? CategoryNames[categoryId] : "";
             OnPropertyChanged("NoUnreadThreads");
             OnPropertyChanged("CategoryName");
