@@ -123,10 +123,12 @@ namespace dalmedor.Tests
             // Today's session row as the plan list makes it; its "…" button opens the menu.
             await Ui.Run(() =>
             {
+                // The week starts on Monday; the days before today, the plan's first, are empty.
+                var today = week.TrainingPlanDays.First(d => d.SubEntities.Count > 0);
                 var day = (View)page.FindByName<CollectionView>("PlanCalendar").ItemTemplate.CreateContent();
-                day.BindingContext = week.TrainingPlanDays[0];
+                day.BindingContext = today;
                 var session = (View)Ui.Tree(day).OfType<CollectionView>().Single().ItemTemplate.CreateContent();
-                session.BindingContext = week.TrainingPlanDays[0].SubEntities[0];
+                session.BindingContext = today.SubEntities[0];
                 Ui.Tree(session).OfType<Button>().Single(b => b.Text == "\uF141").SendClicked();
             });
             (await Ui.Dialog("Lugnt pass")).Answer("Registrera manuellt");
