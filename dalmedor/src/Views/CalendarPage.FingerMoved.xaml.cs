@@ -45,7 +45,8 @@ namespace dalmedor.Views
                 {
                     // Only running, strength and cross training entities get a sport name from the
                     // user; any other kind is added with its Sport unchanged.
-                    switch (entry.ToEntity())
+                    var entity = entry.ToEntity();
+                    switch (entity)
                     {
                         case Running runSession:
                             runSession.Sport = readingService.dalmedorUser.RunningSportName;
@@ -59,7 +60,7 @@ namespace dalmedor.Views
                         default:
                             break;
                     }
-                    viewModel.AddWorkouts(entry);
+                    viewModel.AddWorkouts(entity);
                 }
                 
                 
