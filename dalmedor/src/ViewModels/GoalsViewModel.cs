@@ -109,8 +109,7 @@ namespace dalmedor.ViewModels
                 {
                     return;
                 }
-                // Assumes cts was set up before any load started; this class never creates it
-                // itself.
+                // cts is created in the constructor and renewed after each cancel.
                 cts.Cancel();
                 cts = new CancellationTokenSource();
             }
